@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares no members, so it adds no behaviour of its own.
+/// </summary>
+public class APIFailureHelper
+{ }

@@ -1,0 +1,30 @@
+#region
+using System;
+#endregion
+namespace BestHTTP.Authentication
+{
+
+    /// <summary>
+    /// Login details that cannot be changed after construction. The two-argument constructor sets
+    /// the type to Unknown.
+    /// </summary>
+    public sealed class Credentials
+    {
+        public AuthenticationTypes Type { get; private set; }
+        public string UserName { get; private set; }
+
+        public string Password { get; private set; }
+
+        public Credentials(string userName, string password)
+            : this(AuthenticationTypes.Unknown, userName, password)
+        {
+        }
+
+        public Credentials(AuthenticationTypes type, string userName, string password)
+        {
+            this.Type = type;
+            this.UserName = userName;
+            this.Password = password;
+        }
+    }
+}

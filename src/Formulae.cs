@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty class with only a constructor.
+/// </summary>
+public class  Formulae{
+
+	public Formulae(){
+	}
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public class RingsMoveController : MonoBehaviour {
+
+    public GameObject ringPrefab;
+    public GameObject ringContainer;
+    public GameObject tunnelOuter;
+    List<GameObject> ringPool;
+    public float noteSpeed = 2.0f;
+    float DistanceBetweenRingsNow;
+    Material tunnelOuterMaterial;
+    float textureOffsetNow;
+    GameObject _g;
+
+    void Start () {
+        textureOffsetNow = 0;
+        // This is the shared material, so changing its offset affects every renderer that uses it.
+        tunnelOuterMaterial = tunnelOuter.GetComponent<MeshRenderer>().sharedMaterial;
+        ringPool = new List<GameObject>();
+        initRings();
+    }
+
+    void initRings()
+    {
+        DistanceBetweenRingsNow = GameSceneConstants.DistanceBetweenRings;
+        // Always builds ten rings. Calling it again adds ten more entries to the pool, and only
+        // the first ten are reused.
+        for(int i = 0;i<10;i++)
+        {
+            if (ringPool.Count < 10)
+            {
+                _g = Instantiate<GameObject>(ringPrefab);
+            }
+            else
+            {
+                _g = ringPool[i];
+            }
+            _g.transform.parent = ringContainer.transform;
+            _g.transform.localScale = new Vector3(1f,1f,1f);
+            _g.transform.localPosition = new Vector3(
+                0f,
+                0f,
+                (float)i * GameSceneConstants.DistanceBetweenRings + GameSceneConstants.DistanceBetweenRings);
+            ringPool.Add(_g);
+        }
+    }
+
+    void Update () {
+        // Scrolls the texture at noteSpeed / 35 per second.
+        textureOffsetNow += (GameSceneConstants.noteSpeed * Time.deltaTime / 35);
+        if(GameSceneConstants.DistanceBetweenRings != DistanceBetweenRingsNow)
+        {
+            initRings();
+        }
+        float ringRefreshCycle = GameSceneConstants.DistanceBetweenRings / GameSceneConstants.noteSpeed;
+        // Moves back by one spacing each cycle and then wraps, so the rings look endless. Example:
+        // spacing 2 and speed 4 give a 0.5 s cycle, and at t = 0.25 the shift is 1.
+        float ringPosNow = GameSceneConstants.TimeNow % ringRefreshCycle / ringRefreshCycle * GameSceneConstants.DistanceBetweenRings;
+        transform.localPosition = new Vector3(0f,0f,-ringPosNow);
+        tunnelOuterMaterial.SetTextureOffset("_MainTex", new Vector2(0, textureOffsetNow));
+    }
+
+    void OnDestroy() {
+    }
+}

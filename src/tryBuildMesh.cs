@@ -1,0 +1,39 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class tryBuildMesh : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+        // Adds a new MeshFilter and MeshRenderer every time Start runs.
+        gameObject.AddComponent<MeshFilter>();
+        gameObject.AddComponent<MeshRenderer>();
+        Mesh mesh = GetComponent<MeshFilter>().mesh;
+        mesh.Clear();
+
+        mesh.vertices = new Vector3[] {
+        new Vector3 (0, 0, 0),
+        new Vector3 (0, 1, 0),
+        new Vector3(1, 1, 0),
+        new Vector3(1, 1, 1),
+        };
+
+        mesh.uv = new Vector2[] {
+        new Vector2 (0, 0),
+        new Vector2 (0, 1),
+        new Vector2 (1, 1),
+        new Vector2 (0, 0)
+        };
+        // Two triangles; the second shares vertices 1 and 2 with the first.
+        mesh.triangles = new int[] { 0, 1, 2, 3, 1, 2 };
+
+        mesh.normals = new Vector3[] {
+                Vector3.forward,
+                Vector3.forward,
+                Vector3.forward,
+                Vector3.back
+        };
+    }
+}
