@@ -71,11 +71,11 @@ public class AudioController : Singleton<AudioController> {
     }
 
 
-    void NoteController_userDidPressNote(Greatness greatness, BasicNote note)
+    void NoteController_userDidPressNote(BellaRio.Greatness greatness, BasicNote note)
     {
        
         // A missed hold releases that finger's loop; other missed notes play nothing.
-        if(greatness == Greatness.Miss)
+        if(greatness == BellaRio.Greatness.Miss)
         {
             if (note.noteType == NoteDefinition.NoteType.Hold)
             {

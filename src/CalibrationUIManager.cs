@@ -67,4 +67,13 @@ public class CalibrationUIManager : Singleton<CalibrationUIManager>
         noteSpeedText.text = noteSpeedValue.ToString("F1");
         GameSceneConstants.noteSpeed = noteSpeedValue;
     }
+
+    /// <summary>
+    /// Starts the calibration run from the option screen.
+    /// </summary>
+    public void StartCalibration()
+    {
+        GameSceneManager.isCalibration = true;
+        SceneManager.LoadScene("GameScene");
+    }
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using BellaRio;
-using Assets.Scripts.Model;
 using System;
 using System.Xml.Serialization;
 

@@ -171,6 +171,7 @@ public class SongListController : Singleton<SongListController> {
         GlobalDataContainer.I.SelectedSongName = theSongList[songIdx].songName;
         GlobalDataContainer.I.SelectedSongIndex = songIdx;
 		GlobalDataContainer.I.SelectedSongNeedToWatchAd = theSongList[songIdx].needToWatchAdFirst;
+		iTunesID = theSongList[songIdx].itunes_id;
         SongSelectionSceneManager.I.SetSongInfo(theSongList[songIdx]);
 		
         // The preview asset is named after the song's resource plus "_preview". If bundle or

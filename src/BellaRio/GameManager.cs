@@ -454,7 +454,7 @@ namespace BellaRio
         // Calculate notes (tap notes and hold notes are included) in the note pattern file.
         public void calculateMaxScore(string pattern)
         {
-            NotePatternModel np = Singleton<_Toolbox>.I.JsonDecode<NotePatternModel>(pattern);
+            NotesModel np = Singleton<_Toolbox>.I.JsonDecode<NotesModel>(pattern);
             int combo = 0;
             float score = 0.0f;
             int tapNoteNumber = 0;
@@ -463,7 +463,7 @@ namespace BellaRio
 
             // Notes are counted in file order and the combo never resets, which models a perfect
             // run; note types other than "Tap" and "Hold" add no score and no combo.
-            foreach (Note note in np.notes)
+            foreach (NoteDefinition note in np.notes)
             {
                 switch (note.type)
                 {

@@ -2,7 +2,6 @@ using BestHTTP;
 using BestHTTP.Extensions;
 using BestHTTP.Logger;
 using BestHTTP.SignalR.Authentication;
-using BestHTTP.SignalR.Hubs;
 using BestHTTP.SignalR.JsonEncoders;
 using BestHTTP.SignalR.Messages;
 using BestHTTP.SignalR.Transports;
