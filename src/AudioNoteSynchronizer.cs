@@ -2,6 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 using BellaRio;
 using BellaRio.Characters;
+using BellaRio.DataModel;
 
 /// <summary>
 /// Drives song playback and spawns each note when the song clock reaches its spawn time.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BellaRio;
 
 /// <summary>
 /// Pre-creates inactive note, fragment and judgement objects so play does not instantiate them per

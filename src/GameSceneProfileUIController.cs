@@ -1,4 +1,5 @@
 using UnityEngine;
+using BellaRio;
 using UnityEngine.UI;
 
 /// <summary>
