@@ -83,7 +83,7 @@ public class PopupController : MonoBehaviour {
 		case PopupMode.confirmCancel:
 		case PopupMode.confirmOnly:
 				// The same confirm button doubles as retry, so its label key is set on each show.
-				this.confirmButton.GetComponentInChildren<LocalizeText>().key = "Confirm";
+				this.confirmButton.GetComponentInChildren<LocalizeText>(true).key = "Confirm";
 				this.showingCancelButton = mode == PopupMode.confirmCancel;
 				this.showingConfirmButton = true;
 				this.showingLoadingIcon = false;

@@ -193,7 +193,9 @@ namespace UnityEngine
 
 		internal static void RunMessage(string name)
 		{
-			foreach (var c in components.ToArray())
+			// Only components live as the pass begins: one enabled during it (a popup shown from an Update) gets the
+			// message from the next pass, as in Unity.
+			foreach (var c in components.Where(c => c.live).ToArray())
 				if (c.live && c.started && !c.destroyed && FindMethod(c.GetType(), name, 0) != null) Message(c, name);
 		}
 
