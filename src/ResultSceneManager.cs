@@ -409,6 +409,7 @@ public class ResultSceneManager : Singleton<ResultSceneManager>
 			Debug.LogError("Request Fail:" + _HTTP.status);
             popupController.mode = PopupController.PopupMode.retryOnly;
 			popupController.ShowPopup(LocalizationManager.I.getVal ("FailToConnect"));
+			_resultSubmitError ();
 		}
 	}
 
