@@ -152,7 +152,7 @@ public class SongSelectionSceneManager : Singleton<SongSelectionSceneManager> {
 		// On the shop the button shows only once ShopItemDetailsController.refresh allows it.
 		nextButton.gameObject.SetActive(panel == PANEL_SONG);
 		if (panel == PANEL_SHOP) {
-			StartCoroutine(setNextButtonText(LocalizationManager.I.getVal("IAP_Buy")));
+			StartCoroutine(setNextButtonText(LocalizationManager.I.getVal("IAP_Buy"), PANEL_SHOP));
 			StartCoroutine(getShopPackagesCoroutine());
 		}
 	}
@@ -238,11 +238,19 @@ public class SongSelectionSceneManager : Singleton<SongSelectionSceneManager> {
 	}
 
 	/// <summary>
-	/// Set at the end of the frame, after anything else that changes the label in this frame.
+	/// Set at the end of the frame, after anything else that changes the label in this frame. These
+	/// are the song panel's labels (GameManager and the ads call it), dropped while another panel is
+	/// shown.
 	/// </summary>
 	public IEnumerator setNextButtonText(string text) {
+		return setNextButtonText(text, PANEL_SONG);
+	}
+
+	IEnumerator setNextButtonText(string text, int panel) {
 		yield return new WaitForEndOfFrame();
-		nextButtonText.text = text;
+		if (selectingPanel == panel) {
+			nextButtonText.text = text;
+		}
 	}
 
 	#endregion
