@@ -16,8 +16,18 @@ public static class Kit
 {
 	static string server;
 
-	/// <summary>The server stand-in, started once on a free loopback port: "http://127.0.0.1:PORT".</summary>
-	public static string Server => server ??= global::Server.GameServer.Start(0).BaseUrl;
+	/// <summary>
+	/// The server stand-in, started once on a free loopback port: "http://127.0.0.1:PORT". It is also the process's
+	/// http_proxy for other hosts (the iTunes lookup), set before any request since HttpClient reads it once.
+	/// </summary>
+	public static string Server => server ??= Proxy(global::Server.GameServer.Start(0).BaseUrl);
+
+	static string Proxy(string url)
+	{
+		Environment.SetEnvironmentVariable("http_proxy", url);
+		Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1,localhost");
+		return url;
+	}
 
 	/// <summary>
 	/// A fresh launch: engine reset, an empty persistent folder (or the one given), the boot object as
@@ -29,6 +39,7 @@ public static class Kit
 		EngineHost.PersistentDataPath = dataFolder ?? Directory.CreateTempSubdirectory("game-test").FullName;
 		GameSceneManager.isCalibration = false;
 		GameSceneConstants.isPausing = false;
+		Heyzap.HZIncentivizedAd.FetchFindsAd = true;
 		_HTTP.api = APIHostHelper.GetAPIHost();
 		GameObject boot = global::Boot.BuildBootObject(serverURL ?? Server + "/api/", Server + "/bundles/");
 		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MovieScene", 5));
