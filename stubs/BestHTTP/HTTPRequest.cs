@@ -15,8 +15,8 @@ namespace BestHTTP
 	public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
 
 	/// <summary>
-	/// Send() starts the request on a worker (60 s timeout); State, Response and Exception are set, and Callback is called,
-	/// by a hidden runner's Update on the main loop, so State/IsDone may also be polled from a coroutine.
+	/// Send() starts the request on a worker (60 s timeout); Exception is set, and Callback is called,
+	/// by a hidden runner's Update on the main loop.
 	/// </summary>
 	public class HTTPRequest
 	{
@@ -28,16 +28,10 @@ namespace BestHTTP
 		public bool UseAlternateSSL { get; set; }
 		public ICertificateVerifyer CustomCertificateVerifyer { get; set; }
 
-		public HTTPRequestStates State { get; private set; }
-		public bool IsDone { get { return State >= HTTPRequestStates.Finished; } }
-		public HTTPResponse Response { get; private set; }
 		public Exception Exception { get; private set; }
 
 		readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 
-		public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, null) { }
-		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
-		public HTTPRequest(Uri uri, HTTPMethods methodType) : this(uri, methodType, null) { }
 		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
 		{
 			Uri = uri; MethodType = methodType; Callback = callback;
@@ -47,7 +41,6 @@ namespace BestHTTP
 
 		public HTTPRequest Send()
 		{
-			State = HTTPRequestStates.Processing;
 			HTTPUpdateDelegator.Ensure();
 			Task.Run(Run);
 			return this;
@@ -71,7 +64,7 @@ namespace BestHTTP
 							message.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
 					using (var answer = await client.SendAsync(message))
 					{
-						response = new HTTPResponse((int)answer.StatusCode, answer.ReasonPhrase, await answer.Content.ReadAsByteArrayAsync());
+						response = new HTTPResponse((int)answer.StatusCode, await answer.Content.ReadAsByteArrayAsync());
 					}
 				}
 			}
@@ -96,7 +89,7 @@ namespace BestHTTP
 
 		void Finish(HTTPResponse response, Exception error, HTTPRequestStates state)
 		{
-			Response = response; Exception = error; State = state;
+			Exception = error;
 			if (error != null) Debug.Log("HTTPRequest " + MethodType + " " + Uri + " ended " + state + ": " + error.Message);
 			if (Callback != null) Callback(this, response);
 		}

@@ -6,16 +6,15 @@ namespace BestHTTP
 	public class HTTPResponse
 	{
 		public int StatusCode { get; }
-		public string Message { get; }
 		public bool IsSuccess { get { return (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304; } }
 		public byte[] Data { get; }
 
 		string text;
 		public string DataAsText { get { return text ??= Data == null ? null : Encoding.UTF8.GetString(Data); } }
 
-		internal HTTPResponse(int statusCode, string message, byte[] data)
+		internal HTTPResponse(int statusCode, byte[] data)
 		{
-			StatusCode = statusCode; Message = message; Data = data;
+			StatusCode = statusCode; Data = data;
 		}
 	}
 }

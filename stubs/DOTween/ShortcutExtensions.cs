@@ -32,11 +32,6 @@ namespace DG.Tweening
 			return DOTween.To(() => target.color, c => target.color = c, endValue, duration).SetTarget(target);
 		}
 
-		public static Tweener DOFillAmount(this Image target, float endValue, float duration)
-		{
-			return DOTween.To(() => target.fillAmount, f => target.fillAmount = f, Mathf.Clamp01(endValue), duration).SetTarget(target);
-		}
-
 		public static Tweener DOFade(this AudioSource target, float endValue, float duration)
 		{
 			return DOTween.To(() => target.volume, v => target.volume = v, Mathf.Clamp01(endValue), duration).SetTarget(target);

@@ -27,9 +27,8 @@ namespace UnityEngine
 			}
 		}
 		public static string streamingAssetsPath => Path.Combine(Path.GetDirectoryName(typeof(Application).Assembly.Location) ?? AppContext.BaseDirectory, "StreamingAssets");
-		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+		public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("Application.OpenURL: " + url); }
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
 		public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-		public static void DeleteKey(string key) { Remove(key); Save(); }
 		public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
 		static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 	}

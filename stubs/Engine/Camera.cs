@@ -55,15 +55,13 @@ namespace UnityEngine
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 origin { get; set; }
-		public Vector3 direction { get => dir; set => dir = value.normalized; }
+		public Vector3 direction => dir;
 		public Vector3 GetPoint(float distance) => origin + dir * distance;
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 	}
 
 	public static class Physics
@@ -75,7 +73,7 @@ namespace UnityEngine
 			if (Mathf.Abs(ray.direction.z) < 1e-6f) return false;
 			float d = -ray.origin.z / ray.direction.z;
 			if (d < 0 || d > maxDistance) return false;
-			hitInfo = new RaycastHit { point = ray.GetPoint(d), normal = Vector3.back, distance = d };
+			hitInfo = new RaycastHit { point = ray.GetPoint(d) };
 			return true;
 		}
 	}

@@ -46,7 +46,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
 		{
-			var dst = new GameObject(src.name, false) { tag = src.tag, layer = src.layer };
+			var dst = new GameObject(src.name, false) { tag = src.tag };
 			dst.activeSelfField = src.activeSelfField;
 			map[src] = dst;
 			map[src.transform] = dst.transform;

@@ -15,12 +15,8 @@ namespace UnityEngine
 		public string tag { get => go.tag; set => go.tag = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public Component[] GetComponents(Type type) => go.GetComponents(type);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 	}
 
 	public class Behaviour : Component
@@ -45,26 +41,21 @@ namespace UnityEngine
 	{
 		public static void print(object message) => Debug.Log(message);
 
-		public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			var m = Runtime.FindMethod(GetType(), methodName, value == null ? 0 : 1);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var routine = m.Invoke(this, value == null ? null : new[] { value }) as IEnumerator;
-			return routine == null ? null : Coroutines.Start(this, routine, methodName);
+			return routine == null ? null : Coroutines.Start(this, routine);
 		}
 		public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.routine == routine);
-		public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(this, c => c == routine); }
-		public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.method == methodName);
 		public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
 
 		public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Invokes.Cancel(this, null);
-		public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-		public bool IsInvoking() => Invokes.IsInvoking(this, null);
-		public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -74,8 +65,6 @@ namespace UnityEngine
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }

@@ -28,7 +28,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string method;
 		internal bool done;
 		internal Kind kind;
 		internal int frame;     // frame in which the current wait began
@@ -44,7 +43,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> running = new List<Coroutine>();
 		static bool inEndOfFrame;
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
 			if (owner.destroyed || owner.go == null || !owner.go.activeInHierarchy)
@@ -52,7 +51,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = owner, routine = routine, method = method };
+			var c = new Coroutine { owner = owner, routine = routine };
 			running.Add(c);
 			Advance(c);
 			return c;
@@ -88,7 +87,7 @@ namespace UnityEngine
 				case AsyncOperation op: c.kind = Coroutine.Kind.Async; c.waitOn = op; break;
 				case CustomYieldInstruction cy: c.kind = Coroutine.Kind.Custom; c.waitOn = cy; break;
 				case IEnumerator nested:
-					var child = Start(c.owner, nested, null);
+					var child = Start(c.owner, nested);
 					if (child == null || child.done) c.kind = Coroutine.Kind.NextFrame;
 					else { c.kind = Coroutine.Kind.Other; child.waiters.Add(c); }
 					break;
@@ -160,8 +159,6 @@ namespace UnityEngine
 			foreach (var e in entries.Where(e => e.owner == (object)owner && (method == null || e.method == method))) e.cancelled = true;
 			entries.RemoveAll(e => e.cancelled);
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-			entries.Any(e => !e.cancelled && e.owner == (object)owner && (method == null || e.method == method));
 		internal static void Clear() => entries.Clear();
 
 		internal static void Run()

@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		/// <summary>Every logged line, "Warning: ", "Error: " and "Exception: " prefixed for those kinds (host reads it).</summary>
 		public static readonly List<string> Logged = new List<string>();
-		/// <summary>Raised for every log line (type, text).</summary>
-		public static event Action<LogType, string> LogWritten;
 		/// <summary>Whether lines also go to the console (host setting).</summary>
 		public static bool ToConsole = true;
 
@@ -21,17 +19,11 @@ namespace UnityEngine
 			string line = type == LogType.Log ? text : type + ": " + text;
 			lock (Logged) Logged.Add(line);
 			if (ToConsole) Console.WriteLine(line);
-			LogWritten?.Invoke(type, text);
 		}
 
 		public static void Log(object message) => Write(LogType.Log, message);
-		public static void Log(object message, Object context) => Write(LogType.Log, message);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 		public static void LogError(object message) => Write(LogType.Error, message);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
 		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player loop: the host (a program or a test) drives frames, input and scene contents.
 //
 // Host API (static class UnityEngine.EngineHost):
-//   Frame(dt)                 one frame of dt seconds: Time (deltaTime = dt * timeScale, unscaled*, time, frameCount),
+//   Frame(dt)                 one frame of dt seconds: Time (deltaTime = dt * timeScale, unscaledTime, time, frameCount),
 //                             the input fed since the last frame, pending Start calls, Update, coroutines (yield null,
 //                             WaitForSeconds, custom instructions such as WWW, AsyncOperation), Invoke/InvokeRepeating,
 //                             LateUpdate, then the end of the frame: WaitForEndOfFrame, Destroy, pending scene loads.
@@ -12,19 +12,16 @@
 //                             active scene "", Screen 1080 x 1920, Debug.Logged and Application.OpenedUrls/QuitRequested cleared.
 //   SceneBuilders[name]       an Action run when scene `name` loads (after the old roots are destroyed, before
 //                             SceneManager.sceneLoaded is raised): it builds what the scene holds.
-//   BuildScenes               scene names by build index (for LoadScene(int)).
-//   SetActiveScene(name)      names the current scene without loading (for a test that builds a scene directly).
 //   Touch(fingerId, phase, x, y)   a touch at pixel (x, y) (origin bottom-left) present in the next frame only;
 //                             feed it again each frame it should last (Began, then Moved/Stationary, then Ended).
 //   WorldToScreen(x, y)       pixel position that Camera.ScreenPointToRay + Physics.Raycast map to world (x, y, 0);
 //                             WorldHalfWidth/WorldHalfHeight set the mapping (see Camera.cs).
-//   PressKey(key)             GetKeyDown, GetKey and GetKeyUp true in the next frame.
-//   HoldKey(key) / ReleaseKey(key)   GetKeyDown (then GetKey until released) / GetKeyUp in the next frame.
+//   PressKey(key)             GetKeyDown and GetKeyUp true in the next frame.
 //   ApplicationPause(bool), ApplicationFocus(bool)   send OnApplicationPause/OnApplicationFocus to live components.
 //   PersistentDataPath        Application.persistentDataPath (default <temp>/unity-standin/persistent); PlayerPrefs
 //                             live in playerprefs.json there.
-//   SetScreen(w, h)           Screen.width/height (default 1080 x 1920).  Platform (default Android), SystemLanguage (English).
-//   Logs: Debug.Logged (all lines), Debug.LogWritten event, Debug.ToConsole. Application.OpenedUrls, QuitRequested.
+//   SetScreen(w, h)           Screen.width/height (default 1080 x 1920).
+//   Logs: Debug.Logged (all lines), Debug.ToConsole. Application.OpenedUrls, QuitRequested.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -34,7 +31,6 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
-		public static readonly List<string> BuildScenes = new List<string>();
 		public static float WorldHalfWidth = 1.5f;
 		public static float WorldHalfHeight = 2.5f;
 
@@ -82,14 +78,10 @@ namespace UnityEngine
 			Application.QuitRequested = false;
 		}
 
-		public static void SetActiveScene(string name) => SceneManager.active = new Scene(name, BuildScenes.IndexOf(name));
-
 		public static void Touch(int fingerId, TouchPhase phase, float x, float y) => Input.FeedTouch(fingerId, phase, new Vector2(x, y));
 		public static Vector2 WorldToScreen(float x, float y) =>
 			new Vector2((x / WorldHalfWidth + 1f) / 2f * Screen.width, (y / WorldHalfHeight + 1f) / 2f * Screen.height);
 		public static void PressKey(KeyCode key) => Input.FeedKey(key, true, true);
-		public static void HoldKey(KeyCode key) => Input.FeedKey(key, true, false);
-		public static void ReleaseKey(KeyCode key) => Input.FeedKey(key, false, true);
 
 		public static void ApplicationPause(bool paused) => Runtime.Broadcast("OnApplicationPause", paused);
 		public static void ApplicationFocus(bool focused) => Runtime.Broadcast("OnApplicationFocus", focused);
@@ -100,7 +92,5 @@ namespace UnityEngine
 			set { Application.dataFolder = value; PlayerPrefs.Forget(); }
 		}
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
-		public static RuntimePlatform Platform { get => Application.platform; set => Application.platform = value; }
-		public static SystemLanguage SystemLanguage { get => Application.systemLanguage; set => Application.systemLanguage = value; }
 	}
 }

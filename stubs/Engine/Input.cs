@@ -16,13 +16,10 @@ namespace UnityEngine
 	{
 		static Touch[] current = new Touch[0];
 		static readonly List<Touch> fed = new List<Touch>();
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly List<(KeyCode key, bool press, bool release)> fedKeys = new List<(KeyCode, bool, bool)>();
 
 		public static Touch[] touches => (Touch[])current.Clone();
-		public static int touchCount => current.Length;
-		public static Touch GetTouch(int index) => current[index];
-		public static bool GetKey(KeyCode key) => held.Contains(key) || down.Contains(key) || up.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
@@ -37,14 +34,14 @@ namespace UnityEngine
 			down.Clear(); up.Clear();
 			foreach (var (key, press, release) in fedKeys)
 			{
-				if (press) { down.Add(key); held.Add(key); }
-				if (release) { up.Add(key); held.Remove(key); }
+				if (press) down.Add(key);
+				if (release) up.Add(key);
 			}
 			fedKeys.Clear();
 		}
 		internal static void Reset()
 		{
-			current = new Touch[0]; fed.Clear(); held.Clear(); down.Clear(); up.Clear(); fedKeys.Clear();
+			current = new Touch[0]; fed.Clear(); down.Clear(); up.Clear(); fedKeys.Clear();
 		}
 	}
 

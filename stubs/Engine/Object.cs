@@ -18,7 +18,6 @@ namespace UnityEngine
 			get => this is Component c ? (c.go != null ? c.go.name : objName) : objName;
 			set { if (this is Component c && c.go != null) c.go.name = value; else objName = value; }
 		}
-		public HideFlags hideFlags { get; set; }
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => instanceId;
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -30,7 +29,6 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !IsNull(o);
 
 		internal object CloneMemberwise() => MemberwiseClone();
 
@@ -38,12 +36,10 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
 		/// <summary>Takes effect at the end of the frame (or after t seconds of scaled time).</summary>
 		public static void Destroy(Object obj, float t = 0f) { if (!IsNull(obj)) Runtime.QueueDestroy(obj, t); }
@@ -56,11 +52,7 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => Runtime.FindObjects(type).FirstOrDefault();
-		public static T[] FindObjectsOfType<T>() where T : Object => Runtime.FindObjects(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) => Runtime.FindObjects(type).ToArray();
 	}
-
-	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
 	public sealed class GameObject : Object
 	{
@@ -71,7 +63,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool register)
 		{
 			this.name = name;
@@ -83,10 +74,8 @@ namespace UnityEngine
 		public Transform transform => tr;
 		public GameObject gameObject => this;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public bool activeSelf => activeSelfField;
 		public bool activeInHierarchy => activeSelfField && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -109,7 +98,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => Live(type).FirstOrDefault();
 		public T[] GetComponents<T>() => Live(typeof(T)).Cast<T>().ToArray();
-		public Component[] GetComponents(Type type) => Live(type).ToArray();
 
 		IEnumerable<GameObject> Tree(bool includeInactive)
 		{
@@ -121,14 +109,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.Live(type)).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.Live(typeof(T))).Cast<T>().ToArray();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.Live(type)).ToArray();
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-		public Component GetComponentInParent(Type type)
-		{
-			for (var t = tr; t != null; t = t.parentT)
-				if (t.go.activeInHierarchy) { var c = t.go.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
 
 		/// <summary>An active GameObject by name, or by path "a/b/c" (leading '/' means a root).</summary>
 		public static GameObject Find(string name)

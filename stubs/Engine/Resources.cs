@@ -20,7 +20,6 @@ namespace UnityEngine
 				return AudioClip.FromWav(File.ReadAllBytes(basePath + ".wav"), Path.GetFileName(path));
 			return null;
 		}
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
 		public static AsyncOperation UnloadUnusedAssets()

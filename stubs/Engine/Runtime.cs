@@ -51,7 +51,7 @@ namespace UnityEngine
 			try
 			{
 				var r = m.Invoke(c, hasArg ? new[] { arg } : null);
-				if (r is IEnumerator e && c is MonoBehaviour mb) Coroutines.Start(mb, e, null);
+				if (r is IEnumerator e && c is MonoBehaviour mb) Coroutines.Start(mb, e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, c); }
 			catch (Exception e) { Debug.LogException(e, c); }

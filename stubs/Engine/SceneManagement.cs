@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
 		internal void Complete() { done = true; }
 	}
 }
@@ -20,14 +19,13 @@ namespace UnityEngine.SceneManagement
 
 	public struct Scene
 	{
-		internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+		internal Scene(string name) { this.name = name; }
 		public string name { get; }
-		public int buildIndex { get; }
 	}
 
 	public static class SceneManager
 	{
-		internal static Scene active = new Scene("", -1);
+		internal static Scene active = new Scene("");
 		internal static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pending = new List<(string, LoadSceneMode, AsyncOperation)>();
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
@@ -35,18 +33,12 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 		public static void LoadScene(string sceneName, LoadSceneMode mode) => pending.Add((sceneName, mode, null));
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadScene(NameOf(sceneBuildIndex), mode);
-		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();
 			pending.Add((sceneName, mode, op));
 			return op;
 		}
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
-
-		static string NameOf(int index) => index >= 0 && index < EngineHost.BuildScenes.Count ? EngineHost.BuildScenes[index] : index.ToString();
-		static int IndexOf(string name) => EngineHost.BuildScenes.IndexOf(name);
 
 		/// <summary>End of frame: runs the loads requested before it.</summary>
 		internal static void RunPendingLoads()
@@ -55,12 +47,11 @@ namespace UnityEngine.SceneManagement
 			pending.Clear();
 			foreach (var p in now)
 			{
-				var scene = new Scene(p.name, IndexOf(p.name));
+				var scene = new Scene(p.name);
 				if (p.mode == LoadSceneMode.Single)
 				{
 					foreach (var go in Runtime.Roots().Where(g => !g.dontDestroy).ToArray()) Runtime.DestroyNow(go);
 					active = scene;
-					Time.levelLoadTime = Time.time;
 				}
 				if (EngineHost.SceneBuilders.TryGetValue(p.name, out var build))
 				{
@@ -74,6 +65,6 @@ namespace UnityEngine.SceneManagement
 				}
 			}
 		}
-		internal static void Reset() { pending.Clear(); active = new Scene("", -1); sceneLoaded = null; }
+		internal static void Reset() { pending.Clear(); active = new Scene(""); sceneLoaded = null; }
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 			get => parentT == null ? localRot : parentT.rotation * localRot;
 			set => localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
 
 		/// <summary>Local point to world: this level's scale, rotation, translation, then the parent's.</summary>

@@ -8,9 +8,6 @@ namespace UnityEngine
 	{
 		internal string name;
 		public float normalizedTime { get; internal set; }
-		public float length { get { return 1; } }
-		public int shortNameHash { get { return Animator.StringToHash(name); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + name); } }
 		public bool IsName(string name) { return this.name != null && (this.name == name || "Base Layer." + this.name == name); }
 	}
 
@@ -42,7 +39,6 @@ namespace UnityEngine
 		public int parameterCount { get { return parameters.Count; } }
 
 		public void Play(string stateName) { Play(stateName, -1, 0); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			state = stateName;
@@ -50,7 +46,6 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, -1, 0); }
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
@@ -75,12 +70,9 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { Set(name, true); }
-		public void ResetTrigger(string name) { Set(name, false); }
 		public void ResetTrigger(int id) { var n = NameOf(id); if (n != null) Set(n, false); }
 		public void SetBool(string name, bool value) { Set(name, value); }
 		public bool GetBool(string name) { return Get<bool>(name); }
-		public void SetInteger(string name, int value) { Set(name, value); }
-		public void SetFloat(string name, float value) { Set(name, value); }
 
 		void Update() { if (state != null) stateTime += Time.deltaTime * speed; }
 	}

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal TextAsset(byte[] bytes) { data = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 
@@ -30,14 +29,11 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public TextureFormat format { get; private set; }
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
 		/// <summary>Takes the size from a PNG header; false (texture unchanged) for other data.</summary>
@@ -70,13 +66,10 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+			return new Sprite { texture = texture };
 		}
 	}
 
@@ -126,12 +119,6 @@ namespace UnityEngine
 			return assets.Values.FirstOrDefault(o => type.IsInstanceOfType(o) && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase));
 		}
 
-		public bool Contains(string name) { return Find(name, typeof(Object)) != null; }
-		public string[] GetAllAssetNames() { return assets.Keys.Select(k => k.ToLowerInvariant()).ToArray(); }
-		public Object LoadAsset(string name) { return Find(name, typeof(Object)); }
-		public Object LoadAsset(string name, Type type) { return Find(name, type); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)Find(name, typeof(T)); }
-		public Object[] LoadAllAssets() { return assets.Values.ToArray(); }
-		public void Unload(bool unloadAllLoadedObjects) { assets.Clear(); }
 	}
 }

@@ -9,13 +9,12 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 
 		/// <summary>Reads a RIFF/WAVE file's fmt and data chunks; null when the bytes are not a WAV.</summary>
@@ -53,7 +52,6 @@ namespace UnityEngine
 	{
 		[SerializeField] AudioClip m_Clip;
 		public float volume = 1;
-		public float pitch = 1;
 		public bool mute;
 		public bool loop;
 		public bool playOnAwake = true;
@@ -82,13 +80,6 @@ namespace UnityEngine
 				float e = Elapsed;
 				return loop && Length > 0 ? e % Length : Mathf.Min(e, Length);
 			}
-			set { if (paused) pausedAt = value; else startedAt = Time.unscaledTime - value; }
-		}
-
-		public int timeSamples
-		{
-			get { return m_Clip != null ? (int)(time * m_Clip.frequency) : 0; }
-			set { if (m_Clip != null) time = (float)value / m_Clip.frequency; }
 		}
 
 		public void Play()
@@ -131,9 +122,6 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1;
-		public static bool pause { get; set; }
-
 		/// <summary>Nothing is heard, so the spectrum is all zeros.</summary>
 		public static float[] GetSpectrumData(int numSamples, int channel, FFTWindow window) { return new float[numSamples]; }
 	}

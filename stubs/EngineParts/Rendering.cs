@@ -5,22 +5,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
+	public class Shader : Object { }
 
 	public class Material : Object
 	{
 		Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
-		public Shader shader;
 		public Color color = Color.white;
 
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 		public Material(Material source)
 		{
-			shader = source.shader;
 			color = source.color;
 			offsets = new Dictionary<string, Vector2>(source.offsets);
 			name = source.name;
@@ -115,7 +110,6 @@ namespace UnityEngine
 				if (!instanced) { m_Mesh = m_Mesh != null ? m_Mesh.Copy() : new Mesh(); instanced = true; }
 				return m_Mesh;
 			}
-			set { m_Mesh = value; instanced = true; }
 		}
 	}
 
@@ -124,8 +118,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly List<string> layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-
-		public int value;
 
 		public static int NameToLayer(string layerName)
 		{

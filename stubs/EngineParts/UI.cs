@@ -8,11 +8,9 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		[SerializeField] Material m_Material;
 		[SerializeField] bool m_RaycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
 		public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 	}
 
@@ -34,14 +32,7 @@ namespace UnityEngine.UI
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		[SerializeField] Texture m_Texture;
-		[SerializeField] Rect m_UVRect = new Rect(0, 0, 1, 1);
-
-		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
-	}
+	public class RawImage : MaskableGraphic { }
 
 	public class Selectable : UIBehaviour
 	{
@@ -58,21 +49,18 @@ namespace UnityEngine.UI
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 		public void Click() { if (IsInteractable()) m_OnClick.Invoke(); }
 	}
 
 	public class Toggle : Selectable
 	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
 		[SerializeField] bool m_IsOn;
-		public ToggleEvent onValueChanged = new ToggleEvent();
 
 		public bool isOn
 		{
 			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+			set { m_IsOn = value; }
 		}
 	}
 
@@ -95,57 +83,38 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>Dragging moves content by the pointer delta; nothing else moves it.</summary>
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : UIBehaviour, IDragHandler
 	{
 		public enum MovementType { Unrestricted, Elastic, Clamped }
 
 		[SerializeField] RectTransform m_Content;
-		[SerializeField] bool m_Horizontal = true;
-		[SerializeField] bool m_Vertical = true;
 		[SerializeField] MovementType m_MovementType = MovementType.Elastic;
 		[SerializeField] float m_DecelerationRate = 0.135f;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
 		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
 
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
-		public virtual void OnEndDrag(PointerEventData eventData) { }
 		public virtual void OnDrag(PointerEventData eventData)
 		{
 			if (m_Content == null) return;
-			var d = eventData.delta;
-			m_Content.anchoredPosition += new Vector2(m_Horizontal ? d.x : 0, m_Vertical ? d.y : 0);
+			m_Content.anchoredPosition += eventData.delta;
 		}
 	}
 
-	[Serializable]
-	public class RectOffset
-	{
-		public int left, right, top, bottom;
-	}
-
-	/// <summary>Stacks the active children top-down (anchoredPosition.y = -(padding.top + heights and spacing above))
+	/// <summary>Stacks the active children top-down (anchoredPosition.y = -(heights above))
 	/// when enabled, every frame and on SetLayoutVertical().</summary>
 	public class VerticalLayoutGroup : UIBehaviour
 	{
-		[SerializeField] RectOffset m_Padding = new RectOffset();
-		[SerializeField] float m_Spacing;
-
-		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-
 		public void SetLayoutVertical()
 		{
-			float y = m_Padding.top;
+			float y = 0;
 			foreach (Transform child in transform)
 			{
 				if (!child.gameObject.activeSelf) continue;
 				var rt = child as RectTransform;
 				rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, -y);
-				y += rt.rect.height + m_Spacing;
+				y += rt.rect.height;
 			}
 		}
 
@@ -163,11 +132,7 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		[SerializeField] float m_Alpha = 1;
-		[SerializeField] bool m_Interactable = true;
-		[SerializeField] bool m_BlocksRaycasts = true;
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
 	}
 }

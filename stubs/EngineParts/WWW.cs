@@ -1,7 +1,6 @@
 // Stand-in for Unity's WWW: a real HTTP GET through HttpClient (honouring http_proxy), waited on as a yield instruction.
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -19,12 +18,8 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			Task.Run(() => Fetch(url));
 		}
-
-		/// <summary>No cache here: a plain download.</summary>
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
 		async Task Fetch(string url)
 		{
@@ -40,14 +35,10 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public string url { get; private set; }
-		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1 : 0; } }
 		public override bool keepWaiting { get { return !done; } }
 		/// <summary>Null on success; the status ("404 Not Found") or the failure's message otherwise.</summary>
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done ? data : new byte[0]; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
 		/// <summary>A new texture sized from the PNG header (8x8 when the data is no PNG).</summary>
 		public Texture2D texture

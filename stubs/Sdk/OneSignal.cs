@@ -16,7 +16,7 @@ namespace OneSignalPush
 
 		public class UnityBuilder
 		{
-			public string appID, googleProjectNumber;
+			public string appID;
 			public NotificationReceived notificationReceivedDelegate;
 			public NotificationOpened notificationOpenedDelegate;
 			public OSInFocusDisplayOption inFocusDisplayType = OSInFocusDisplayOption.InAppAlert;
@@ -33,7 +33,7 @@ namespace OneSignalPush
 
 		public static UnityBuilder StartInit(string appID, string googleProjectNumber = null)
 		{
-			return new UnityBuilder { appID = appID, googleProjectNumber = googleProjectNumber };
+			return new UnityBuilder { appID = appID };
 		}
 
 		public static void ClearOneSignalNotifications()
@@ -46,12 +46,6 @@ namespace OneSignalPush
 		public static void RaiseNotificationReceived(OSNotification notification)
 		{
 			initialized?.notificationReceivedDelegate?.Invoke(notification);
-		}
-
-		/// <summary>Test hook: reports a tapped notification to the opened handler of the last init.</summary>
-		public static void RaiseNotificationOpened(OSNotificationOpenedResult result)
-		{
-			initialized?.notificationOpenedDelegate?.Invoke(result);
 		}
 	}
 }

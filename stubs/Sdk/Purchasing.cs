@@ -46,7 +46,6 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
 		void ConfirmPendingPurchase(Product product);
 	}
 
@@ -73,7 +72,6 @@ namespace UnityEngine.Purchasing
 		public ProductCollection products { get; }
 		public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
 
-		public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 		public void InitiatePurchase(Product product)
 		{
 			if (product == null || !StandardPurchasingModule.PayNextPurchases)
@@ -110,14 +108,11 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; }
-		public string localizedTitle { get; }
-		public string localizedDescription { get; }
 		public string isoCurrencyCode { get; }
 		public decimal localizedPrice { get; }
 		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
 		{
-			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description;
-			isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
+			localizedPriceString = priceString; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
 		}
 	}
 
@@ -135,7 +130,6 @@ namespace UnityEngine.Purchasing
 	{
 		public Product[] all { get; }
 		internal ProductCollection(Product[] all) { this.all = all; }
-		public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
 	}
 
 	public class PurchaseEventArgs
