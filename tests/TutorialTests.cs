@@ -125,8 +125,14 @@ public class TutorialTests
 		Kit.Run(0.5f);
 		Assert.Equal(pausedAt, GameSceneConstants.TimeNow);
 		buttons.PauseClicked();
+		// Restart from the pause menu plays the track from its start.
+		Manager.PauseClicked();
+		Manager.RestartClicked();
+		Kit.Run(1f);
+		Assert.Equal(GameSceneManager.GameState.Playing, Manager.gameState);
+		Assert.InRange(GameSceneConstants.TimeNow, 0.9f, 1.1f);
 		Assert.True(SceneIs("OptionScene")); // the track's end
-		Assert.Contains(FB.LoggedEvents, e => e.name == "calibration_tap" && e.valueToSum == 16);
+		Assert.Contains(FB.LoggedEvents, e => e.name == "calibration_tap" && e.valueToSum == 17); // 1 before the restart, 16 after
 	}
 
 	[Fact]
