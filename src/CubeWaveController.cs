@@ -56,7 +56,7 @@ public class CubeWaveController : MonoBehaviour
                 }
                 // The multiplier is applied after the lerp, so it compounds from frame to frame
                 // before the clamp below.
-                cubeTemp.y = Mathf.Lerp(cubeTemp.y, (power / maxValue), Time.deltaTime * 15) * multiplier;
+                cubeTemp.y = Mathf.Lerp(cubeTemp.y, (maxValue > 0 ? power / maxValue : 0), Time.deltaTime * 15) * multiplier;
             }
             else
             {

@@ -62,7 +62,7 @@ public class GameSceneSkillUIController : MonoBehaviour {
 
 		GlobalDataContainer _GDC = GlobalDataContainer.I;
 		UserCharacter uc = _GDC.curCharacter;
-		CharacterProfile c =_GDC.CharacterProfiles[int.Parse(uc.type) - 1];
+		CharacterProfile c =_GDC.CharacterProfiles[_GDC.curCharacterIndex];
 
         SetProfile(uc, c);
         GameSceneManager.onGameRestart += reset;

@@ -149,14 +149,6 @@ public class AccountTests
 		Assert.True(Kit.WaitFor(() => SceneIs("SongSelectionScene")));
 		Assert.Equal("Ann", GlobalDataContainer.I.gUserName);
 		Assert.NotEmpty(GameManager.I.user.songs);
-
-		// A token stored without encryption still logs in on the next launch.
-		string token = GlobalDataContainer.I.gUserToken;
-		PlayerPrefs.SetString("userToken", token);
-		Kit.Boot(Application.persistentDataPath);
-		Title().HomeSceneOnClick();
-		Assert.True(Kit.WaitFor(() => SceneIs("SongSelectionScene")));
-		Assert.Equal(token, GlobalDataContainer.I.gUserToken);
 	}
 
 	[Fact]

@@ -135,7 +135,7 @@ public static class GameSceneKit
 		data.SelectedSongIndex = songIndex;
 		data.gDifficulty = difficulty;
 		data.curCharacter = GameManager.I.user.characters[0];
-		data.curCharacterIndex = int.Parse(data.curCharacter.type) - 1;
+		data.curCharacterIndex = 0;
 		TutorialProgressManager.I.progressTutorialOverall = 5;
 	}
 

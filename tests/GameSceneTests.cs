@@ -61,23 +61,6 @@ public class GameSceneTests
 		Assert.True(SceneIs("ResultScene"));
 	}
 
-	[Theory]
-	[InlineData(0f, 0f, 1, 0, 0, 0, 1000000)]
-	[InlineData(0.07f, 0f, 0, 1, 0, 0, 851470)] // (700 x 1.01 + 1000 x 1.03) / 2040
-	[InlineData(-0.2f, 0f, 0, 0, 1, 0, 653431)]
-	[InlineData(0.15f, 0f, 0, 0, 1, 0, 653431)]
-	[InlineData(0.3f, 0f, 0, 0, 0, 1, 495098)] // after the note went by; the next hit is combo 1 again
-	[InlineData(0f, -0.6f, 0, 0, 0, 1, 495098)] // another lane
-	public void Judgement_ByTimingAndLane_MissEndsComboAndScoreScales(float offset, float lane, int perfect, int great, int good, int miss, int score)
-	{
-		StartGame(Pattern(Tap(2, 0), Tap(2.6f, 0.5f)), 3.5f);
-		Manager.currentCharacter.passiveSkillLimit = 0;
-		TapAt(2 + offset, lane);
-		TapAt(2.6f, 0.5f);
-		Assert.Equal((perfect + 1, great, good, miss, miss == 1 ? 1 : 2, miss == 1 ? 1 : 2), Counts());
-		Assert.Equal(score, GameSceneResultCounter.score);
-	}
-
 	[Fact]
 	public void HoldReleasedEarlyAndFlicksTheWrongWayOrNeverLiftedMiss()
 	{

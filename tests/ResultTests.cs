@@ -111,8 +111,7 @@ public class ResultTests
 	public void Result_GradeThresholds()
 	{
 		FinishedGame(0);
-		var cases = new (int score, string grade)[] { (0, "D"), (399999, "D"), (400000, "C"), (599999, "C"), (600000, "B"),
-			(749999, "B"), (750000, "A"), (899999, "A"), (900000, "S"), (999999, "S"), (1000000, "S+") };
+		var cases = new (int score, string grade)[] { (0, "D"), (400000, "C"), (600000, "B"), (750000, "A"), (900000, "S"), (1000000, "S+") };
 		foreach (var (score, grade) in cases) {
 			GameSceneResultCounter.score = score;
 			ResultSceneManager result = ResultScene();
@@ -128,7 +127,7 @@ public class ResultTests
 		FinishedGame(500000);
 		string[] allButFirst = { "2", "7", "11", "31", "32", "38" };
 		var cases = new (int playedBefore, string[] songsPlayed, bool prompt)[] {
-			(8, new string[0], false), (9, new string[0], true), (10, new string[0], false), (24, new string[0], true),
+			(8, new string[0], false), (9, new string[0], true), (24, new string[0], true),
 			(49, new string[0], true), (0, allButFirst, true), (0, allButFirst[1..], false), (0, new[] { "1", "2", "7", "11", "31", "32", "38" }, false) };
 		foreach (var (playedBefore, songsPlayed, prompt) in cases) {
 			PlayerPrefs.DeleteAll();

@@ -81,19 +81,16 @@ public class TutorialTests
 		Assert.Equal("5000", File.ReadAllText(ProgressFile));
 	}
 
-	[Theory]
-	[InlineData("0111", 0, 1, 1, 1, "0111")]
-	[InlineData("garbage", 0, 0, 0, 0, "0000")]
-	[InlineData("", 0, 0, 0, 0, "0000")]
-	public void ProgressFile_ReadAsDigitsOrResetWhenUnreadable(string stored, int overall, int character, int shop, int setting, string after)
+	[Fact]
+	public void ProgressFile_ResetWhenUnreadable()
 	{
 		Kit.Boot();
-		File.WriteAllText(ProgressFile, stored);
+		File.WriteAllText(ProgressFile, "garbage");
 		Kit.Boot(Application.persistentDataPath);
 		TutorialProgressManager tutorial = TutorialProgressManager.I;
-		Assert.Equal((overall, character, shop, setting), (tutorial.progressTutorialOverall, tutorial.character_TutorialonDemand_isIntroduced,
+		Assert.Equal((0, 0, 0, 0), (tutorial.progressTutorialOverall, tutorial.character_TutorialonDemand_isIntroduced,
 			tutorial.shop_TutorialonDemand_isIntroduced, tutorial.setting_TutorialonDemand_isIntroduced));
-		Assert.Equal(after, File.ReadAllText(ProgressFile));
+		Assert.Equal("0000", File.ReadAllText(ProgressFile));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using BellaRio;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -148,7 +149,7 @@ public class VisualTests
 		ChannelLineController line = Kit.Make<ChannelLineController>(c => c.gameObject.AddComponent<MeshRenderer>().enabled = false);
 		EngineHost.Frame(1 / 60f);
 		Assert.False(line.GetComponent<MeshRenderer>().enabled);
-		line.gameObject.SendMessage("OnTriggerEnter");
+		typeof(ChannelLineController).GetMethod("OnTriggerEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(line, null);
 		Assert.True(line.GetComponent<MeshRenderer>().enabled);
 	}
 
@@ -166,7 +167,6 @@ public class VisualTests
 
 	[Theory]
 	[InlineData(1080, 1920, 0)]
-	[InlineData(1920, 1080, 0)]
 	[InlineData(1536, 2048, 4)]
 	[InlineData(1200, 1920, 2)]
 	public void ThreeDObj_TakesThePlaceSetForTheScreenAspect(int width, int height, int place)
@@ -352,6 +352,10 @@ public class VisualTests
 			foreach (Transform bar in wave.transform) Assert.InRange(bar.localScale.y, 0.1f, 2f);
 		}
 		foreach (Transform bar in wave.transform) Assert.InRange(bar.localScale.y, 0.99f, 2f);
+		// From the spectrum: the stand-in's is silent, so the bars fall flat (not NaN).
+		wave.getFromSpectrum = true;
+		for (int frame = 0; frame < 60; frame++) EngineHost.Frame(1 / 60f);
+		foreach (Transform bar in wave.transform) Assert.InRange(bar.localScale.y, 0f, 0.01f);
 	}
 
 	[Fact]

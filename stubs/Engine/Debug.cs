@@ -10,15 +10,13 @@ namespace UnityEngine
 	{
 		/// <summary>Every logged line, "Warning: ", "Error: " and "Exception: " prefixed for those kinds (host reads it).</summary>
 		public static readonly List<string> Logged = new List<string>();
-		/// <summary>Whether lines also go to the console (host setting).</summary>
-		public static bool ToConsole = true;
 
 		static void Write(LogType type, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
 			string line = type == LogType.Log ? text : type + ": " + text;
 			lock (Logged) Logged.Add(line);
-			if (ToConsole) Console.WriteLine(line);
+			Console.WriteLine(line);
 		}
 
 		public static void Log(object message) => Write(LogType.Log, message);

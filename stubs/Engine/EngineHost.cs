@@ -21,7 +21,7 @@
 //   PersistentDataPath        Application.persistentDataPath (default <temp>/unity-standin/persistent); PlayerPrefs
 //                             live in playerprefs.json there.
 //   SetScreen(w, h)           Screen.width/height (default 1080 x 1920).
-//   Logs: Debug.Logged (all lines), Debug.ToConsole. Application.OpenedUrls, QuitRequested.
+//   Logs: Debug.Logged (all lines). Application.OpenedUrls, QuitRequested.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;

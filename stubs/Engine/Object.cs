@@ -87,10 +87,6 @@ namespace UnityEngine
 			else if (was && !now) Runtime.Deactivate(this);
 		}
 
-		/// <summary>Calls the named message method (no argument) on each script here; no physics runs, so a host
-		/// delivers contacts such as OnTriggerEnter this way.</summary>
-		public void SendMessage(string methodName) { foreach (var c in Live(typeof(MonoBehaviour)).ToArray()) Runtime.Message(c, methodName); }
-
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type type) => Runtime.AddComponent(this, type);
 

@@ -18,7 +18,7 @@ namespace Server
 	/// <summary>
 	/// POST .../&lt;method&gt; (any path; its last segment names the method) takes the game's send params as
 	/// JSON and answers with code 1, or code 0 and a message. GET /bundles/&lt;name&gt; gives a zip of silent
-	/// WAVs, GET /news the news page, and GET /&lt;cc&gt;/lookup?id=, /artwork/&lt;id&gt;.png, /preview/&lt;id&gt;.wav
+	/// WAVs, GET /news the news page, and GET /&lt;cc&gt;/lookup?id=, /artwork/&lt;id&gt;.png
 	/// answer the iTunes lookup (whatever the Host header, so both proxied and direct requests work).
 	/// </summary>
 	public static class GameServer
@@ -66,10 +66,9 @@ namespace Server
 					previewUrl = host + "/preview/" + id + ".wav",
 					artworkUrl100 = host + "/artwork/" + id + ".png",
 					trackViewUrl = host + "/" + cc + "/album/id" + id + "?i=" + id }).ToList();
-				return Results.Json(new { resultCount = found.Count, results = found }, Json);
+				return Results.Json(new { results = found }, Json);
 			});
 			app.MapGet("/artwork/{file}", (string file) => Results.File(Png(100, file.Aggregate(7, (h, ch) => h * 31 + ch)), "image/png"));
-			app.MapGet("/preview/{file}", (string file) => Results.File(Wav(5), "audio/wav"));
 			return app;
 		}
 

@@ -172,7 +172,6 @@ namespace BellaRio.DataModel
 	/// </summary>
 	[Serializable]
 	public class AppleMusicGetSongModel {
-		public int resultCount;
 		public List<AppleMusicSong> results = new List<AppleMusicSong>();
 	}
 
