@@ -81,6 +81,7 @@ public class ShopTests
 	public void Shop_ListsPackagesWithPriceSongPreviewAndComingSoon()
 	{
 		SongSelectionKit.SignUp();
+		GameManager.I.user.characters[0].level = "5"; // Skillix, the current character
 		SongSelectionSceneManager scene = OpenShop();
 		ShopListItem[] items = scene.shopListContent.GetComponentsInChildren<ShopListItem>();
 		Assert.Equal(new[] { "Deilia Starter Pack", "Comet Pack" }, items.Select(i => i.uiPackageName.text));
@@ -97,6 +98,7 @@ public class ShopTests
 		Assert.True(page.gameObject.activeSelf);
 		Assert.Equal(("Deilia", "Level 1", 0f), (page.characterName.text, page.characterLevel.text, page.characterExpCurrent.fillAmount));
 		Assert.Equal("Second Chance", page.passiveSkill.SkillName.text);
+		Assert.Contains("for 4 seconds", page.activeSkill.SkillDesc.text); // Deilia's level 1
 		details.characterDetail.OnDetailBack();
 
 		SongDetails song = details.GetComponentInChildren<SongDetails>();

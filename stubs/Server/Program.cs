@@ -220,7 +220,7 @@ namespace Server
 				var p = data.packages.FirstOrDefault(x => x.packageId == Str(body, "packageId"));
 				if (p == null) return Fail("Package not found");
 				if (p.status != "1") return Fail("Package not on sale");
-				if (string.IsNullOrEmpty(Str(body, "receipt"))) return Fail("Invalid receipt");
+				if (!Receipt(Str(body, "receipt"), p.androidItemID)) return Fail("Invalid receipt");
 				if (user.packages.Contains(p.packageId)) return Fail("Duplicated Purchase!");
 				user.packages.Add(p.packageId);
 				user.songs.AddRange(p.songs.Except(user.songs));
@@ -305,6 +305,15 @@ namespace Server
 		}
 
 		static object Fail(string message) => new { code = 0, message };
+
+		/// <summary>Whether a receipt is one the store stand-in writes for the product: {"Store":"StandIn","TransactionID":..,"Payload":productId}.</summary>
+		static bool Receipt(string receipt, string productId)
+		{
+			try {
+				var r = JsonDocument.Parse(receipt ?? "").RootElement;
+				return Str(r, "Store") == "StandIn" && !string.IsNullOrEmpty(Str(r, "TransactionID")) && Str(r, "Payload") == productId;
+			} catch (JsonException) { return false; }
+		}
 
 		/// <summary>A field of the request as text (numbers too), null when missing.</summary>
 		static string Str(JsonElement body, string name) =>

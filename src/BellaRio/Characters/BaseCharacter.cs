@@ -46,7 +46,7 @@ namespace BellaRio.Characters
 		float timeRemaining;
 
 		/// <summary>
-		/// The numbers shown in the skill descriptions, from the current character's level.
+		/// The numbers shown in the skill descriptions, from this character's level (characterLevel).
 		/// </summary>
 		public abstract float activeSkillValue();
 		public abstract float passiveSkillValue();
@@ -62,11 +62,13 @@ namespace BellaRio.Characters
 		protected virtual int activeSkillStartLimit() { return ActiveSkillUses; }
 
 		/// <summary>
-		/// Level of GlobalDataContainer's current character, 1 when there is none.
+		/// Level of the player's own character of this class (its type is the index of the profile
+		/// with this ClassName, plus 1), 1 when the player does not own it.
 		/// </summary>
 		protected int characterLevel()
 		{
-			UserCharacter uc = GlobalDataContainer.I.curCharacter;
+			string type = (GlobalDataContainer.I.CharacterProfiles.FindIndex(p => p.ClassName == GetType().Name) + 1).ToString();
+			UserCharacter uc = GameManager.I.user.characters.Find(c => c.type == type);
 			int level;
 			return uc != null && int.TryParse(uc.level, out level) && level > 0 ? level : 1;
 		}
