@@ -41,6 +41,9 @@ public class HomeSceneManager : Singleton<HomeSceneManager>
         // The load-profile button only appears for a new user; a returning user already has a
         // profile here.
         loadProfileButton.SetActive(GlobalDataContainer.I.gIsNewUser);
+        // The code and name SetUserInfo keeps in the iCloud store (another phone, a reinstall).
+        profileCode = iCloudKeyValue.iCloudKV_GetString("profileCode");
+        playerName = iCloudKeyValue.iCloudKV_GetString("playerName");
 
         // Both restore error events share one handler, so a missing network and a failed restore
         // show the same popup.
@@ -48,6 +51,16 @@ public class HomeSceneManager : Singleton<HomeSceneManager>
         GameManager.I._appRestoreError += GameManager_I__appRestoreError;
         //For No network
         GameManager.I._appRestoreErrorNoNetwork += GameManager_I__appRestoreError;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        GameManager.I._appRestoreDone -= GameManager_I__appRestoreDone;
+        GameManager.I._appRestoreError -= GameManager_I__appRestoreError;
+        GameManager.I._appRestoreErrorNoNetwork -= GameManager_I__appRestoreError;
+        GameManager.I._appLoginDone -= GameManager_I__appLoginDone;
+        GameManager.I._appLoginError -= GameManager_I__appLoginError;
     }
 
     /// <summary>
@@ -72,9 +85,11 @@ public class HomeSceneManager : Singleton<HomeSceneManager>
             NewPlayer();
         }else{
             _start.text=LocalizationManager.I.getVal("loading")+"...";
-            // Login handlers are added on each tap that reaches this branch, so retries after an
-            // error add them again.
+            // Removing before adding keeps one pair of login handlers however often a tap retries
+            // after an error.
+            GameManager.I._appLoginDone -= GameManager_I__appLoginDone;
             GameManager.I._appLoginDone += GameManager_I__appLoginDone;
+            GameManager.I._appLoginError -= GameManager_I__appLoginError;
             GameManager.I._appLoginError += GameManager_I__appLoginError;
             GameManager.I.appLogin();
         }

@@ -169,6 +169,7 @@ public class AccountTests
 		_HTTP.api = Kit.Server + "/api/";
 		home.HomeSceneOnClick();
 		Assert.True(Kit.WaitFor(() => SceneIs("SongSelectionScene")));
+		Assert.Single(Debug.Logged, l => l == "Scene loaded: SongSelectionScene");
 	}
 
 	[Fact]
@@ -192,31 +193,41 @@ public class AccountTests
 	public void Restore_ByTransferCodeAndFromCloudPopup()
 	{
 		string code = SignedUp();
+		string phone = Application.persistentDataPath;
 
-		// Another phone: the title screen's load-profile button opens the character screen on code entry.
+		// Another phone: the title screen's load-profile button opens the character screen on code entry;
+		// a wrong code shows its error, then the right one restores.
 		Kit.Boot();
 		SelectCharacterSceneController screen = null;
 		EngineHost.SceneBuilders["SelectCharacterScene"] = () => screen = CharacterScreen();
 		Title().OnLoadProfileClick();
 		Assert.True(EngineHost.RunUntil(() => screen != null));
 		EngineHost.Frame(0.016f);
+		TypeAndNext(screen, "ZZZZZZZZZZZZZZ");
+		screen.canvasAnimator.Play("userRestore");
+		Assert.True(Kit.WaitFor(() => screen.errorText.gameObject.activeSelf));
+		Assert.Equal(Text("transferCodeNotValid"), screen.errorText.text);
+		screen.canvasAnimator.Play("inputTransferCode");
 		TypeAndNext(screen, code);
 		screen.canvasAnimator.Play("userRestore");
 		Assert.True(Kit.WaitFor(() => SceneIs("SongSelectionScene")));
+		Assert.Single(Debug.Logged, l => l == "Scene loaded: SongSelectionScene");
 		Assert.Equal("Ann", GlobalDataContainer.I.gUserName);
 		Assert.Equal("5111", File.ReadAllText(Path.Combine(Application.persistentDataPath, "TutorialProgress.sav")));
 
-		// A third phone with the profile code found: the title screen offers to load it.
-		Kit.Boot();
+		// The first phone after a reinstall (prefs and tutorial progress gone, the iCloud store kept): the
+		// title screen offers to load the profile.
+		File.Delete(Path.Combine(phone, "playerprefs.json"));
+		File.Delete(Path.Combine(phone, "TutorialProgress.sav"));
+		Kit.Boot(phone);
 		HomeSceneManager home = Title();
-		home.profileCode = code;
-		home.playerName = "Ann";
 		home.HomeSceneOnClick();
 		PopupController popup = home.popupForLoadFromCloud;
 		Assert.Equal(string.Format(Text("RestoreAccountFromCloud"), "Ann"), popup.popupMessageText.text);
 		Assert.Equal(Text("LoadFromCloud"), popup.confirmButton.GetComponentInChildren<Text>().text);
 		popup.confirmButton.Click();
 		Assert.True(Kit.WaitFor(() => SceneIs("SongSelectionScene")));
+		Assert.Equal("Ann", GlobalDataContainer.I.gUserName);
 		Assert.Equal(GlobalDataContainer.I.gUserToken, Cipher.Decrypt(PlayerPrefs.GetString("userToken")));
 		Assert.Equal(5, TutorialProgressManager.I.progressTutorialOverall);
 	}

@@ -432,6 +432,10 @@ namespace BellaRio
             GlobalDataContainer.I.gUserToken = user.me.access_token;
 
             PlayerPrefs.SetString("userToken", Cipher.Encrypt(user.me.access_token));
+            // Kept in the iCloud store too, where the title screen reads them to offer this profile.
+            iCloudKeyValue.iCloudKV_SetString("profileCode", user.me.login);
+            iCloudKeyValue.iCloudKV_SetString("playerName", user.me.name);
+            iCloudKeyValue.iCloudKV_Synchronize();
         }
 
         public string getCurrentCharacterClassName()
