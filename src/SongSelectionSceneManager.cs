@@ -113,12 +113,14 @@ public class SongSelectionSceneManager : Singleton<SongSelectionSceneManager> {
 	}
 
 	/// <summary>
-	/// Stops GameManager counting down the ad free time once the scene is left.
+	/// Stops GameManager counting down the ad free time and re-checking the next button once the
+	/// scene is left.
 	/// </summary>
 	protected override void OnDestroy() {
 		base.OnDestroy();
 		if (GameManager.IsValid()) {
 			GameManager.I.songSelectionSceneManagerStarted = false;
+			GameManager.I.CancelInvoke("UpdateNextButtonText");
 		}
 	}
 

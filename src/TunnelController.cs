@@ -39,7 +39,10 @@ public class TunnelController : MonoBehaviour {
         theTunnel.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
         moveAngle = 0;
         rotationNow = 0;
-        GameSceneObjectPools.I.reset();
+        if (GameSceneObjectPools.IsValid())
+        {
+            GameSceneObjectPools.I.reset();
+        }
     }
     
 	void Update () {

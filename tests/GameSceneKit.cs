@@ -52,8 +52,6 @@ public static class GameSceneKit
 		GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
 		camera.AddComponent<GlobalCamera>();
 		new GameObject("whiteOverlay").AddComponent<Image>();
-		// The tunnel first: leaving the scene, its OnDestroy refills the pools from the prefabs still there.
-		Kit.Make<TunnelController>();
 		GameObject prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 
@@ -72,6 +70,8 @@ public static class GameSceneKit
 			mark.GreatnessText.AddComponent<MeshRenderer>();
 			pools.greatnessPrefab = mark.gameObject;
 		});
+		// The tunnel after the pools: leaving the scene, its OnDestroy finds the pools gone.
+		Kit.Make<TunnelController>();
 		Kit.Make<NoteController>();
 		Kit.Make<AudioNoteSynchronizer>();
 		Manager = Kit.Make<GameSceneManager>(m => {

@@ -34,6 +34,9 @@ public class GameSceneTests
 		// Over three seconds of unbroken combo fade the first extra track in.
 		Assert.Equal(AudioController.I.bgSoundSource.volume, AudioController.I.bgTrackSource[0].volume);
 		Assert.True(SceneIs("ResultScene"));
+		EngineHost.Frame(Dt);
+		Assert.Null(Object.FindObjectOfType<GameSceneObjectPools>());
+		Assert.DoesNotContain(Debug.Logged, l => l.StartsWith("Exception"));
 		int steps = GlobalDataContainer.I.tapNoteNumber + GlobalDataContainer.I.maxFragmentNumber;
 		Assert.Equal((steps, 0, 0, 0, steps, steps), Counts());
 		Assert.Equal(GameSceneConstants.FullComboScore, GameSceneResultCounter.score);

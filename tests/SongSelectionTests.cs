@@ -158,6 +158,17 @@ public class SongSelectionTests
 		Kit.Run(1);
 		Assert.Equal("SongSelectionScene", SceneManager.GetActiveScene().name);
 		Assert.Equal("Ad not ready", scene.nextButtonText.text);
+
+		// Play on another song as soon as its row is selected, with the next re-check still to come.
+		SongListController.I.theSongList[0].GetComponent<Button>().Click();
+		Assert.True(EngineHost.RunUntil(() => GlobalDataContainer.I.SelectedSongIndex == 0, 30));
+		scene.nextButton.Click();
+		EngineHost.Frame(1f / 60);
+		Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+		Kit.Run(1);
+		Assert.Null(Object.FindObjectOfType<SongSelectionSceneManager>());
+		Assert.False(GameManager.I.songSelectionSceneManagerStarted);
+		Assert.DoesNotContain(Debug.Logged, l => l.StartsWith("Exception"));
 	}
 
 	[Fact]

@@ -56,6 +56,7 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Invokes.Cancel(this, null);
+		public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
