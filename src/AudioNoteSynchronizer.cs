@@ -32,6 +32,7 @@ public class AudioNoteSynchronizer : Singleton<AudioNoteSynchronizer>
        
         GameSceneManager.onGameStateChanged += onGameStateChanged;
         GameSceneManager.onGameRestart += Restart;
+        CalibrationButtons.onRestartClicked += Restart;
 
         source = AudioController.I.bgSoundSource;
         trackSource = AudioController.I.bgTrackSource;

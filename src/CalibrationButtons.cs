@@ -111,11 +111,18 @@ public class CalibrationButtons : MonoBehaviour {
 
     public void OnRestartCalibration()
     {
+        // The restart runs paused and play then resumes, so the rewound track unpauses with the
+        // change of game state.
+        if (!GameSceneConstants.isPausing)
+        {
+            PauseClicked();
+        }
         // The null check skips raising the event when nothing has subscribed.
         if (onRestartClicked != null)
         {
             onRestartClicked();
         }
+        PauseClicked();
     }
 
     public void PauseClicked()

@@ -103,6 +103,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
         Debug.Log("TrialProgress:" + GameManager.I.gameObject.GetComponent<TutorialProgressManager>().TrialProgress);
         Debug.Log("isCalibration" + isCalibration);
         GameSceneManager.onGameStateChanged += GameSceneManager_onGameStateChanged;
+        CalibrationButtons.onPauseClicked += pauseGame;
        
         // In the final guided round (TrialProgress 4) the skill panels and the tutor are hidden so
         // that only the track lanes are shown.
@@ -568,6 +569,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
     {
         base.OnDestroy();
 		GameSceneManager.onGameStateChanged -= GameSceneManager_onGameStateChanged;
+		CalibrationButtons.onPauseClicked -= pauseGame;
 		
 		if(currentCharacter != null){
 			currentCharacter._activeSKillDidActivated -= ActiveSKillStartHandler;

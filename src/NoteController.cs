@@ -59,6 +59,7 @@ public class NoteController : Singleton<NoteController> {
 
 	void Start () {
 		GameSceneManager.onGameRestart += Restart;
+		CalibrationButtons.onRestartClicked += Restart;
 		noteStateChanged += NoteController_noteStateChanged;
 		notePool = new List<BasicNote>();
 		effects = new Dictionary<float, SwingEffect>();
@@ -716,8 +717,6 @@ public class NoteController : Singleton<NoteController> {
 
 	void OnDestroy() {
 		GameSceneManager.onGameRestart -= Restart;
-		// Restart is not subscribed to onRestartClicked in Start; removing a handler that is
-		// absent is allowed.
 		CalibrationButtons.onRestartClicked -= Restart;
 		noteStateChanged -= NoteController_noteStateChanged;
 	}

@@ -120,19 +120,26 @@ public class TutorialTests
 		Assert.Equal(1, Manager.calibrationTapCount);
 		buttons.adjustTouchDelay(true);
 		Assert.Equal(("0.02", 0.02f), (buttons.touchDelayText.text, PlayerPrefs.GetFloat("TouchDelay")));
+		// Restart while playing, then while paused: the first note again, the track from its start.
+		AudioSource track = AudioController.I.bgSoundSource;
+		void InStep(float t) { RunUntilPlaying(); Assert.Equal(t, GameSceneConstants.TimeNow, Dt); Assert.Equal(GameSceneConstants.TimeNow, track.time, Dt); }
+		buttons.OnRestartCalibration();
+		InStep(0);
+		RunTo(2.2f);
+		Assert.Equal(2, Manager.calibrationTapCount);
 		buttons.PauseClicked();
-		float pausedAt = GameSceneConstants.TimeNow;
+		buttons.OnRestartCalibration();
+		InStep(0);
+		// Pause stops the notes and the track; pause again, and both go on in step.
+		RunTo(5);
+		buttons.PauseClicked();
+		(float, float) pausedAt = (GameSceneConstants.TimeNow, track.time);
 		Kit.Run(0.5f);
-		Assert.Equal(pausedAt, GameSceneConstants.TimeNow);
+		Assert.Equal(pausedAt, (GameSceneConstants.TimeNow, track.time));
 		buttons.PauseClicked();
-		// Restart from the pause menu plays the track from its start.
-		Manager.PauseClicked();
-		Manager.RestartClicked();
-		Kit.Run(1f);
-		Assert.Equal(GameSceneManager.GameState.Playing, Manager.gameState);
-		Assert.InRange(GameSceneConstants.TimeNow, 0.9f, 1.1f);
+		InStep(pausedAt.Item1);
 		Assert.True(SceneIs("OptionScene")); // the track's end
-		Assert.Contains(FB.LoggedEvents, e => e.name == "calibration_tap" && e.valueToSum == 17); // 1 before the restart, 16 after
+		Assert.Contains(FB.LoggedEvents, e => e.name == "calibration_tap" && e.valueToSum == 18); // 2 before the last restart, its 16
 	}
 
 	[Fact]
