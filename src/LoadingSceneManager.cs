@@ -303,8 +303,12 @@ public class LoadingSceneManager : Singleton<LoadingSceneManager> {
         } 
         else
         {
-            // Entering before both loads finish retries the pattern request instead.
-            StartCoroutine("loadingPatternCoroutine");   
+            // Entering before both loads finish retries what failed instead: the audio (which then
+            // requests the pattern again) or the pattern.
+            if (!audioLoaded)
+                StartCoroutine(loadAudioFileCoroutine());
+            else
+                StartCoroutine("loadingPatternCoroutine");   
 
         }
     }

@@ -8,12 +8,13 @@ using static GameSceneKit;
 public class LoadingTests
 {
 	// A signed-up player with their first song selected enters LoadingScene; frames until the pattern request is answered.
-	static void EnterLoading(Difficulty difficulty, string api = null)
+	static void EnterLoading(Difficulty difficulty, string api = null, string bundles = null)
 	{
 		Kit.Boot();
 		Install();
 		SignedUp(0, difficulty);
 		if (api != null) _HTTP.api = api;
+		if (bundles != null) GlobalDataContainer.I.assetBundlePath = bundles;
 		SceneManager.LoadScene("LoadingScene");
 		Assert.True(Kit.WaitFor(() => Loading != null && Loading.click2Start.gameObject.activeSelf));
 	}
@@ -52,6 +53,19 @@ public class LoadingTests
 		Loading.enterGame.Click();
 		Assert.True(Kit.WaitFor(() => Loading.click2Start.text == "Tap to start"));
 		Assert.NotNull(GameManager.I.user.songs[0].pattern_easy);
+		EngineHost.PressKey(KeyCode.Escape);
+		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "GameScene", 90));
+	}
+
+	[Fact]
+	public void Loading_FailedAudioIsRequestedAgainOnATap()
+	{
+		EnterLoading(Difficulty.Easy, null, "http://127.0.0.1:1/bundles/"); // the bundles out of reach, the pattern loads
+		Assert.Null(GlobalDataContainer.I.loadedAudioClip);
+		GlobalDataContainer.I.assetBundlePath = Kit.Server + "/bundles/";
+		Loading.enterGame.Click();
+		Assert.True(Kit.WaitFor(() => GlobalDataContainer.I.loadedAudioClipTracks[2] != null));
+		Assert.Equal("001", GlobalDataContainer.I.loadedAudioClip.name);
 		EngineHost.PressKey(KeyCode.Escape);
 		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "GameScene", 90));
 	}
