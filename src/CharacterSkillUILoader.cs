@@ -59,11 +59,10 @@ public class CharacterSkillUILoader : MonoBehaviour {
                 SkillDesc.text = string.Format(lm.getVal(p.SkillDescriptionKey), (int)baseChar.ultimateSkillValue());
             }
 
-            // Removes the temporary component so it does not stay on this object.
-            GameObject.Destroy(baseChar);
-
 
         }
+        // Removes the temporary component so it does not stay on this object.
+        GameObject.Destroy(baseChar);
         SkillIcon.sprite = p.SkillIcon;
 	}
 }

@@ -75,6 +75,13 @@ public class ShopTests
 		Assert.Equal(("Deilia", "Level 1"), (panel.characterName.text, panel.characterLevel.text));
 		Assert.True(panel.ultimateSkill.Locked && !panel.activeSkill.Locked);
 		Assert.Contains("for 4 seconds", panel.activeSkill.SkillDesc.text);
+
+		panel.passiveSkill.SkillName = null; // a skill loader that shows only the icon
+		CharacterProfile deilia = GlobalDataContainer.I.CharacterProfiles[1];
+		panel.passiveSkill.SetProfile(deilia.ClassName, deilia.PassiveSkill);
+		Kit.Run(0.1f);
+		Assert.Null(panel.passiveSkill.GetComponent<BellaRio.Characters.BaseCharacter>());
+		Assert.Same(deilia.PassiveSkill.SkillIcon, panel.passiveSkill.SkillIcon.sprite);
 	}
 
 	[Fact]
