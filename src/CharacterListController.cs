@@ -57,6 +57,7 @@ public class CharacterListController : MonoBehaviour {
             DestroyImmediate(createdObject[i]);
         }
         createdObject.Clear();
+        CharacterList.Clear();
 
         int defaultIndex = 0;
 
