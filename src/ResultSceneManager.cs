@@ -550,10 +550,11 @@ public class ResultSceneManager : Singleton<ResultSceneManager>
     }
 
     /// <summary>
-    /// The Android back key does the same as the Next button.
+    /// The Android back key does the same as the Next button, once that button is shown (the
+    /// submit has answered).
     /// </summary>
     void Update() {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && nextButton.activeSelf)
             btnNextButtonClicked();
     }
 }
