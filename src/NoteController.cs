@@ -264,7 +264,7 @@ public class NoteController : Singleton<NoteController> {
 							}
 						}
 					}
-					else if (info.touchPhase == TouchPhase.Ended){
+					else if (info.touchPhase == TouchPhase.Ended || info.touchPhase == TouchPhase.Canceled){
 						for (int i=0;i<2;++i) {
 							if (_tapFingerID[i] == info.fingerId) {
 								_tapFingerID[i] = -1;
@@ -765,6 +765,12 @@ public class NoteController : Singleton<NoteController> {
 							AudioController.I.StopAnswerSoundForHold(note.fingerID);
 						}
 					}
+				}
+
+				// An emptied hold note is recycled as in hand play; recycling mutates notePool, so the loop breaks.
+				if (holdNote.divisionTimes.Count == 0) {
+					recycleNote(note);
+					break;
 				}
                    
 			} else if (note.noteType == NoteDefinition.NoteType.FlickDown || note.noteType == NoteDefinition.NoteType.FlickUp) {

@@ -31,6 +31,7 @@ public class GameSceneTests
 		RunUntilPlaying();
 		GameManager.I.useAuto = true;
 		RunTo(6);
+		Assert.DoesNotContain(GameSceneObjectPools.holdNotePool, h => h.gameObject.activeSelf); // holds played out are recycled
 		// Over three seconds of unbroken combo fade the first extra track in.
 		Assert.Equal(AudioController.I.bgSoundSource.volume, AudioController.I.bgTrackSource[0].volume);
 		Assert.True(SceneIs("ResultScene"));
@@ -55,6 +56,11 @@ public class GameSceneTests
 		Assert.Equal(0, GameSceneResultCounter.perfectNumber);
 		TapAt(2.01f, -0.5f);
 		Assert.Contains(GameSceneObjectPools.greatnessPool, mark => mark.gameObject.activeSelf && mark.TapPerfect.activeSelf);
+		GameObject glow = Object.FindObjectOfType<NoteController>().tapGlow[0];
+		Assert.True(glow.activeSelf);
+		Touch(-0.5f, TouchPhase.Canceled, 1f); // the finger's touch canceled by the system
+		EngineHost.Frame(Dt);
+		Assert.False(glow.activeSelf); // its glow slot is free again
 		TapAt(3.07f, 0.5f);
 		HoldAt(4, 5.1f, 0);
 		FlickAt(6, 0.5f);
