@@ -93,6 +93,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
     public GameObject passiveSkillPanel, activeSkillPanel;
     public List<Material> greatnessMaterial;
     private IEnumerator resumeAnimationCoroutine;
+    private int nativeWidth, nativeHeight;
 
     [HideInInspector]public BaseCharacter currentCharacter;
 
@@ -225,6 +226,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
         // The render width is fixed at 1280 and the device aspect is kept. For example, a
         // 1080x2340 screen gives 1280x2773. Every exit path restores the native size before
         // loading the next scene.
+        nativeWidth = Screen.width; nativeHeight = Screen.height;
         float aspectRatio = (float)Screen.height / (float)Screen.width;
 		Screen.SetResolution (1280, (int)(1280f * aspectRatio), true);
 		Application.targetFrameRate = 60;
@@ -542,7 +544,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
             GameManager.I.gameObject.GetComponent<TutorialProgressManager>().saveFile();
         }
         GlobalCamera.Instance.GetComponent<Camera>().backgroundColor = new Color(42.0f / 255.0f, 50.0f / 255.0f, 99.0f / 255.0f);
-        Screen.SetResolution(Screen.width, Screen.height, true);
+        Screen.SetResolution(nativeWidth, nativeHeight, true);
         SceneManager.LoadScene("SongSelectionScene");
 	}
 
@@ -550,7 +552,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
     {
         Debug.Log("calibrationBack");
 
-        Screen.SetResolution(Screen.width, Screen.height, true);
+        Screen.SetResolution(nativeWidth, nativeHeight, true);
         SceneManager.LoadScene("OptionScene");
 
         // These events are logged after LoadScene is requested. The load is applied at the end of
@@ -585,7 +587,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
         Image i = wo.GetComponent<Image>();
         i.DOColor(new Color(1f, 1f, 1f, 1f), 0.5f).OnComplete(() =>
         {
-            Screen.SetResolution(Screen.width, Screen.height, true);
+            Screen.SetResolution(nativeWidth, nativeHeight, true);
             SceneManager.LoadScene("ResultScene");
         });
     }
