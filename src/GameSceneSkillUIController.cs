@@ -143,7 +143,7 @@ public class GameSceneSkillUIController : MonoBehaviour {
 
 
     void BaseChar__passiveSkillTriggered() {
-        passiveSkillCounter.text = "x " + baseChar.passiveSkillLimit;
+        passiveSkillCounter.text = baseChar.passiveSkillLimit == -1 ? "" : "x " + baseChar.passiveSkillLimit;
 
         // A new effect object is made on each trigger and placed under the passive icon at unit
         // scale and zero offset.
