@@ -7,9 +7,9 @@ public class tryBuildMesh : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Adds a new MeshFilter and MeshRenderer every time Start runs.
-        gameObject.AddComponent<MeshFilter>();
-        gameObject.AddComponent<MeshRenderer>();
+        // Adds a MeshFilter and MeshRenderer only where the object has none yet.
+        if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>();
+        if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
         Mesh mesh = GetComponent<MeshFilter>().mesh;
         mesh.Clear();
 
