@@ -103,9 +103,14 @@ public class IAPManager : Singleton<IAPManager>,IStoreListener {
                     curInfo = a;
                     Debug.Log("purchasing product:  package id: " + a.packageId+ ", package Name: "+a.packageName );
                     storeController.InitiatePurchase(a.product);
-                    break;
+                    return;
                 }
             }
+            if( _onPurchaseFail != null )
+            {
+                _onPurchaseFail(packageName, "Item Not Avaiable: " + packageName,false);
+            }
+            isLoading = false;
         }
         else
         {
@@ -218,20 +223,24 @@ public class IAPManager : Singleton<IAPManager>,IStoreListener {
 
         if( _onPurchaseFail != null )
         {
-            _onPurchaseFail(i.definition.id, p.ToString(),false);
+            _onPurchaseFail(packageModel.packages.Find(x => x.androidItemID == i.definition.id).packageId, p.ToString(),false);
         }
     }
 
 
     /// <summary>
-    /// A product with a receipt goes to the game server to be checked. One without a receipt fails
-    /// at once, using the package held in curInfo.
+    /// A product with a receipt goes to the game server to be checked and stays pending until the
+    /// server's answer confirms it. One without a receipt fails at once and is completed, using the
+    /// package of the purchased product's id.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
 	{
 
 		Debug.Log("Cyrilor IAP: ProcessPurchase  " + e.purchasedProduct.definition.id  +" "+e.purchasedProduct.definition.type.ToString()+" "+e.purchasedProduct.hasReceipt+" "+ e.purchasedProduct.receipt);
 
+        // The package is found by the purchased product's id, since a pending purchase can arrive
+        // without purchaseProduct having run in this session.
+        curInfo = packageModel.packages.Find(x => x.androidItemID == e.purchasedProduct.definition.id);
         bool handledNormally= false;
 
         if (handledNormally)
@@ -273,7 +282,7 @@ public class IAPManager : Singleton<IAPManager>,IStoreListener {
             }
         }
 
-        return PurchaseProcessingResult.Complete;        
+        return e.purchasedProduct.hasReceipt ? PurchaseProcessingResult.Pending : PurchaseProcessingResult.Complete;        
     }
 
     /// <summary>
@@ -327,7 +336,7 @@ public class IAPManager : Singleton<IAPManager>,IStoreListener {
 				} else {
                     if( _onPurchaseFail != null )
                     {
-                        _onPurchaseFail(request.packageId, receipt,false);
+                        _onPurchaseFail(request.packageId, _HTTP.status,false);
                     }
 					Debug.LogError ("Cyrilor IAP: Request Fail:" + _HTTP.status);
 

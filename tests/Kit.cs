@@ -40,6 +40,7 @@ public static class Kit
 		GameSceneManager.isCalibration = false;
 		GameSceneConstants.isPausing = false;
 		Heyzap.HZIncentivizedAd.FetchFindsAd = true;
+		UnityEngine.Purchasing.StandardPurchasingModule.PendingPurchases.Clear();
 		_HTTP.api = APIHostHelper.GetAPIHost();
 		GameObject boot = global::Boot.BuildBootObject(serverURL ?? Server + "/api/", Server + "/bundles/");
 		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MovieScene", 5));

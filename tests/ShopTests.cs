@@ -124,6 +124,10 @@ public class ShopTests
 		SongSelectionSceneManager scene = OpenShop();
 		StandardPurchasingModule.ConfirmedPurchases.Clear();
 		try {
+			IAPManager.I.purchaseProduct("No Such Pack");
+			Assert.True(scene.popup.isShowing);
+			Assert.Equal("The purchase did not go through.\nItem Not Avaiable: No Such Pack", scene.popup.popupMessageText.text);
+			scene.popup.confirmButton.Click();
 			scene.nextButton.Click();
 			Assert.True(scene.popup.isShowing);
 			Assert.Equal("The purchase did not go through.\nPaymentDeclined", scene.popup.popupMessageText.text);
@@ -199,6 +203,7 @@ public class ShopTests
 			Assert.True(Kit.WaitFor(() => scene.popup.isShowing));
 			Assert.StartsWith("The purchase did not go through.", scene.popup.popupMessageText.text);
 			Assert.Single(GameManager.I.user.characters);
+			Assert.Empty(StandardPurchasingModule.ConfirmedPurchases); // left pending until the server has it
 			scene.popup.confirmButton.Click();
 
 			_HTTP.api = Kit.Server + "/api/";
@@ -212,5 +217,28 @@ public class ShopTests
 		} finally {
 			StandardPurchasingModule.PayNextPurchases = false;
 		}
+	}
+
+	[Fact]
+	public void BuyPackage_PaidButUnverifiedIsDeliveredAgainAndCreditedInALaterSession()
+	{
+		SongSelectionKit.SignUp();
+		SongSelectionSceneManager scene = OpenShop();
+		StandardPurchasingModule.ConfirmedPurchases.Clear();
+		StandardPurchasingModule.PayNextPurchases = true;
+		_HTTP.api = "http://127.0.0.1:1/api/";
+		try {
+			scene.nextButton.Click();
+		} finally {
+			StandardPurchasingModule.PayNextPurchases = false;
+		}
+		Assert.True(Kit.WaitFor(() => scene.popup.isShowing));
+		_HTTP.api = Kit.Server + "/api/";
+		// A new scene and IAPManager, no purchase started: the store delivers the pending one when the shop opens.
+		scene = OpenShop();
+		Assert.True(Kit.WaitFor(() => scene.popup.isShowing));
+		Assert.Equal("Thank you! Your purchase is ready.", scene.popup.popupMessageText.text);
+		Assert.Equal(2, GameManager.I.user.characters.Count);
+		Assert.Equal("pack.starter", StandardPurchasingModule.ConfirmedPurchases.Single().definition.id);
 	}
 }

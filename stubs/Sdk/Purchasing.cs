@@ -16,8 +16,10 @@ namespace UnityEngine.Purchasing
 		public static bool PayNextPurchases;
 		/// <summary>Test hook: store metadata by product id; ids missing here get "USD" 0.</summary>
 		public static readonly Dictionary<string, ProductMetadata> Catalogue = new Dictionary<string, ProductMetadata>();
-		/// <summary>Test hook: every product passed to ConfirmPendingPurchase, in order.</summary>
+		/// <summary>Test hook: every product passed to ConfirmPendingPurchase (or finished by ProcessPurchase returning Complete), in order.</summary>
 		public static readonly List<Product> ConfirmedPurchases = new List<Product>();
+		/// <summary>Test hook: paid products not confirmed yet; as the real store does, each new store delivers them to ProcessPurchase again after OnInitialized.</summary>
+		public static readonly List<Product> PendingPurchases = new List<Product>();
 
 		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
 		public static StandardPurchasingModule Instance() { return instance; }
@@ -63,6 +65,7 @@ namespace UnityEngine.Purchasing
 			var store = new Store(listener, new ProductCollection(products));
 			Debug.Log("Purchasing: store initialised with " + products.Length + " products");
 			listener.OnInitialized(store, store);
+			foreach (var p in StandardPurchasingModule.PendingPurchases.ToArray()) store.Process(p);
 		}
 	}
 
@@ -82,10 +85,16 @@ namespace UnityEngine.Purchasing
 			}
 			product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\",\"Payload\":\"" + product.definition.id + "\"}";
 			Debug.Log("Purchasing: " + product.definition.id + " paid");
-			listener.ProcessPurchase(new PurchaseEventArgs(product));
+			Process(product);
+		}
+		internal void Process(Product product)
+		{
+			if (!StandardPurchasingModule.PendingPurchases.Contains(product)) StandardPurchasingModule.PendingPurchases.Add(product);
+			if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete) ConfirmPendingPurchase(product);
 		}
 		public void ConfirmPendingPurchase(Product product)
 		{
+			StandardPurchasingModule.PendingPurchases.Remove(product);
 			Debug.Log("Purchasing: confirmed " + product?.definition.id);
 			StandardPurchasingModule.ConfirmedPurchases.Add(product);
 		}
