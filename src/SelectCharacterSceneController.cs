@@ -134,7 +134,7 @@ public class SelectCharacterSceneController : MonoBehaviour
 			//select button
 			canvasAnimator.SetTrigger ("selectedCharater");
 			currentState = aniState.selectedPlayer;
-            nextButton.key = LocalizationManager.I.getVal("Next");
+            nextButton.key = "Next";
 		
 
 
@@ -178,8 +178,7 @@ public class SelectCharacterSceneController : MonoBehaviour
 	void GameManager_I__appSignupError ()
 	{
 		Debug.Log ("app sign up error");
-		// Clearing the flag lets the next sign-up call through; without it retry would do nothing.
-		isCalledAPI = false;
+		// isCalledAPI stays set, so Update, still in "userSignUp", sends nothing until Retry.
 
 		// Removing before adding keeps exactly one retry handler attached, even after repeated
 		// sign-up errors.
@@ -194,6 +193,8 @@ public class SelectCharacterSceneController : MonoBehaviour
 	{
 		// Detached first so one tap retries once; a new error attaches it again.
 		popupController._didRetry -= userDidRetrySignup;
+		// Clearing the flag lets the next sign-up call through; without it retry would do nothing.
+		isCalledAPI = false;
 		userSignUp ();
 		popupController.ShowLoadingPopup ();
 	}
@@ -378,7 +379,7 @@ public class SelectCharacterSceneController : MonoBehaviour
 			//select button
 			canvasAnimator.SetTrigger ("selectedCharater");
 			currentState = aniState.selectedPlayer;
-           // Key here is a raw key, whereas Start assigns an already localized value from getVal.
+           // Key here is a raw key, as in Start.
            nextButton.key = "agreeAndProcessed";
                 
 			break;

@@ -132,8 +132,12 @@ public class AccountTests
 		Assert.Equal(Mode.retryOnly, popup.mode);
 		Assert.Equal(Text("FailToConnect"), popup.popupMessageText.text);
 		Assert.Null(GlobalDataContainer.I.gUserToken);
+		int Errors() => Debug.Logged.Count(l => l == "app sign up error");
+		Assert.False(Kit.WaitFor(() => Errors() > 1, 500)); // sent once, not again each frame
 
 		_HTTP.api = Kit.Server + "/api/";
+		GameManager.I.appSignUp("Bob", 3); // the server refuses a character it does not start with
+		Assert.True(Kit.WaitFor(() => Errors() == 2));
 		popup.confirmButton.Click();
 		Assert.True(GameManager.I.apiLoading);
 		Assert.True(popup.loadingIcon.activeSelf);

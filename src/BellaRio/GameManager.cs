@@ -225,6 +225,12 @@ namespace BellaRio
                     if (_appSignupDone != null)
                         _appSignupDone();
                 }
+                else
+                {
+                    // Sign up fail.
+                    if (_appSignupError != null)
+                        _appSignupError();
+                }
             }
 
             // Request Fail.
@@ -387,12 +393,12 @@ namespace BellaRio
                 // Assign response result to RestoreCodeModel type.
                 RestoreCodeModel result = (RestoreCodeModel)_HTTP.result;
 
-                // Get restore code from response model.
-                restoreCode = result.restoreCode;
-
                 // Request success.
                 if (result.code == 1)
                 {
+                    // Get restore code from response model.
+                    restoreCode = result.restoreCode;
+
                     if (_getRestoreCodeDone != null)
                         _getRestoreCodeDone();
                 }
