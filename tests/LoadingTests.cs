@@ -13,6 +13,7 @@ public class LoadingTests
 		Kit.Boot();
 		Install();
 		SignedUp(0, difficulty);
+		GameManager.I.CleanMemory(); // nothing listens yet
 		if (api != null) _HTTP.api = api;
 		SceneManager.LoadScene("LoadingScene");
 		Assert.True(Kit.WaitFor(() => Loading != null && Loading.click2Start.gameObject.activeSelf));

@@ -543,9 +543,9 @@ namespace BellaRio
             // Unload unused resources.
             Resources.UnloadUnusedAssets();
             System.GC.Collect();
-            // Throws if no listener is subscribed to the clean-up event, because the event is
-            // invoked without a null check.
-            _cleanMemoryDone();
+            // The clean-up event is raised only when a listener is subscribed.
+            if (_cleanMemoryDone != null)
+                _cleanMemoryDone();
         }
 
         public void appGetNews()
