@@ -30,7 +30,7 @@ public class JSONHelper
 		}
 		else if (json.IsString)
 		{
-			return float.Parse(json.str);
+			return float.Parse(json.str, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		else
 		{

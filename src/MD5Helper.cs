@@ -43,9 +43,9 @@ public class MD5Helper
 		// LastIndexOf gives -1 when there is no '/', so the whole name is kept.
 		string baseName = fileName.Substring(fileName.LastIndexOf('/') + 1);
 		FileInfo fi = new FileInfo(fileName);
-		// The key uses only the base name and byte length, e.g. "MD5CACHE_a.ogg_2048"; the content
-		// is not part of it.
-		string md5CacheKey = "MD5CACHE_" + baseName + "_" + fi.Length;
+		// The key uses the folder, base name, byte length and last write time, so another file or
+		// new content of the same size is hashed again.
+		string md5CacheKey = "MD5CACHE_" + fi.DirectoryName + "/" + baseName + "_" + fi.Length + "_" + fi.LastWriteTimeUtc.Ticks;
 		
 		if (allowCache && PlayerPrefs.HasKey(md5CacheKey))
 		{

@@ -11,6 +11,7 @@ public class TextHelper
 
 	public static string RemoveThousandSeparator(string input)
 	{
-		return input.Replace (",", string.Empty);
+		// Removes the current culture's group separator, the one AddThousandSeparator writes.
+		return input.Replace (System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, string.Empty);
 	}
 }

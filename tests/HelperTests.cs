@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -18,6 +19,10 @@ public class HelperTests
 		Assert.Equal("-1,000", TextHelper.AddThousandSeparator("-1000"));
 		Assert.Equal("1234567", TextHelper.RemoveThousandSeparator("1,234,567"));
 		Assert.Throws<FormatException>(() => TextHelper.AddThousandSeparator("12.5"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // "1.234.567"
+		Assert.Equal("1234567", TextHelper.RemoveThousandSeparator(TextHelper.AddThousandSeparator("1234567")));
+		CultureInfo.CurrentCulture = culture;
 	}
 
 	[Fact]
@@ -42,12 +47,15 @@ public class HelperTests
 		string file = Path.Combine(Application.persistentDataPath, "a.ogg");
 		File.WriteAllText(file, "abc");
 		Assert.Equal(abc, MD5Helper.GetMD5FromFile(file));
-		Assert.Equal(abc, PlayerPrefs.GetString("MD5CACHE_a.ogg_3"));
-		// Same name and length: the cached hash, until a forced recompute refreshes it.
+		Assert.Equal(abc, PlayerPrefs.GetString("MD5CACHE_" + Path.GetDirectoryName(file) + "/a.ogg_3_" + File.GetLastWriteTimeUtc(file).Ticks));
+		// Same name and length: new content, or another folder's file, gets its own hash.
+		System.Threading.Thread.Sleep(20); // a later write, past the file system's clock step
 		File.WriteAllText(file, "xyz");
-		Assert.Equal(abc, MD5Helper.GetMD5FromFile(file));
-		Assert.Equal(xyz, MD5Helper.GetMD5FromFile(file, false));
 		Assert.Equal(xyz, MD5Helper.GetMD5FromFile(file));
+		string other = Path.Combine(Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "b")).FullName, "a.ogg");
+		File.WriteAllText(other, "abc");
+		Assert.Equal(abc, MD5Helper.GetMD5FromFile(other));
+		Assert.Equal(xyz, MD5Helper.GetMD5FromFile(file, false));
 		File.WriteAllText(file, "abcd");
 		Assert.Equal("e2fc714c4727ee9395f324cd2e7f331f", MD5Helper.GetMD5FromFile(file));
 	}
