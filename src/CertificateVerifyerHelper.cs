@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Tls;
@@ -31,7 +32,14 @@ internal class CertificateVerifyerHelper : ICertificateVerifyer
 			return false;
 		}
 
-		// Only one DNS name read from the certificate is compared with the host.
+		// The host is accepted when it matches any DNS name of the certificate.
+		foreach (var extension in serverCert.Extensions)
+		{
+			if (extension is X509SubjectAlternativeNameExtension names && names.EnumerateDnsNames().Any(name => HostMatches(serverUri.Host, name)))
+			{
+				return true;
+			}
+		}
 		return HostMatches(serverUri.Host, serverCert.GetNameInfo(X509NameType.DnsName, false));
 	}
 
