@@ -20,14 +20,16 @@ public class LocalHTMLSceneManager : MonoBehaviour
 	}
 	
 	private UniWebView CreateWebView() {
-		// An existing object named WebView is reused, but each call adds another UniWebView
-		// component to it.
+		// An existing object named WebView is reused, and so is its UniWebView component.
 		GameObject go = GameObject.Find("WebView");
 		if (go == null) {
 			go = new GameObject("WebView");
 		}
 		
-		UniWebView webView = go.AddComponent<UniWebView>();
+		UniWebView webView = go.GetComponent<UniWebView>();
+		if (webView == null) {
+			webView = go.AddComponent<UniWebView>();
+		}
 		webView.toolBarShow = true;
 		return webView;
 	}

@@ -63,12 +63,12 @@ public class ServicesTests
 			m.htmlText = "<p>Text</p>";
 		});
 		pages.LoadFromFile();
+		UniWebView view = GameObject.Find("WebView").GetComponent<UniWebView>();
+		Assert.Equal("<p>Help</p>", view.loadedContent);
 		pages.LoadFromText();
-		UniWebView[] views = GameObject.Find("WebView").GetComponents<UniWebView>();
-		Assert.Equal(2, views.Length);
-		Assert.Equal("<p>Help</p>", views[0].loadedContent);
-		Assert.Equal("<p>Text</p>", views[1].loadedContent);
-		Assert.True(views[0].isShowing && views[1].isShowing && views[0].toolBarShow);
+		Assert.Single(GameObject.Find("WebView").GetComponents<UniWebView>());
+		Assert.Equal("<p>Text</p>", view.loadedContent);
+		Assert.True(view.isShowing && view.toolBarShow);
 
 		TopSceneManager top = Kit.Make<TopSceneManager>(t => t.webview.SetActive(false));
 		EngineHost.Frame(0.016f);
