@@ -69,6 +69,8 @@ public class TutorialProgressManager : Singleton<TutorialProgressManager> {
 			
 			StreamReader reader = new StreamReader (fullPath);
 			string allAtOnceString = reader.ReadToEnd();
+			// Closed before the values are used, so initFile below can recreate the file.
+			reader.Close ();
 			int allAtOnceInt;
 			// A parse failure, from an empty file, non-digits or int overflow, resets everything
 			// to zero.
@@ -84,7 +86,6 @@ public class TutorialProgressManager : Singleton<TutorialProgressManager> {
 			} else {
 				this.initFile ();
 			}
-			reader.Close ();
 		} else {
 			this.initFile ();
 		}
