@@ -225,6 +225,12 @@ namespace BellaRio
                     if (_appSignupDone != null)
                         _appSignupDone();
                 }
+                else
+                {
+                    // Sign up fail.
+                    if (_appSignupError != null)
+                        _appSignupError();
+                }
             }
 
             // Request Fail.
@@ -387,12 +393,12 @@ namespace BellaRio
                 // Assign response result to RestoreCodeModel type.
                 RestoreCodeModel result = (RestoreCodeModel)_HTTP.result;
 
-                // Get restore code from response model.
-                restoreCode = result.restoreCode;
-
                 // Request success.
                 if (result.code == 1)
                 {
+                    // Get restore code from response model.
+                    restoreCode = result.restoreCode;
+
                     if (_getRestoreCodeDone != null)
                         _getRestoreCodeDone();
                 }
@@ -537,9 +543,9 @@ namespace BellaRio
             // Unload unused resources.
             Resources.UnloadUnusedAssets();
             System.GC.Collect();
-            // Throws if no listener is subscribed to the clean-up event, because the event is
-            // invoked without a null check.
-            _cleanMemoryDone();
+            // The clean-up event is raised only when a listener is subscribed.
+            if (_cleanMemoryDone != null)
+                _cleanMemoryDone();
         }
 
         public void appGetNews()
