@@ -667,6 +667,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
                 // A failed round keeps TrialProgress, so the same round runs again after the tutor
                 // scene. A pass moves TrialProgress up by one. Passing round 4 takes it to 5,
                 // which ends the guided rounds and saves the new overall progress before leaving.
+                Screen.SetResolution(nativeWidth, nativeHeight, true);
                 if (GameManager.I.gameObject.GetComponent<TutorialProgressManager>().countOfHitInTrial < passingLine)
                 {
                     GameManager.I.gameObject.GetComponent<TutorialProgressManager>().isTrialSuccessful = false;
