@@ -55,8 +55,8 @@ public class AudioController : Singleton<AudioController> {
         sfxSource.volume = PlayerPrefs.GetFloat("sfxVolume", 1.0f);
         // Both answer-sound sources share one saved key, so tap and hold hits always have the same
         // volume.
-        answerSoundSource.volume = PlayerPrefs.GetFloat("answerSoundVolume", 0.1f);
-        answerSoundSourceForHold.volume =  PlayerPrefs.GetFloat("answerSoundVolume", 0.1f);
+        answerSoundSource.volume = PlayerPrefs.GetFloat("answerSoundVolume", GameSceneConstants.AnswerSoundVolumeDefault);
+        answerSoundSourceForHold.volume =  PlayerPrefs.GetFloat("answerSoundVolume", GameSceneConstants.AnswerSoundVolumeDefault);
         bgSoundSource.volume = PlayerPrefs.GetFloat("musicVolume", 1.0f);
 
         // Throws at startup if no effect is named "HoldNote".

@@ -3,7 +3,8 @@ using UnityEngine;
 public abstract class BasicNote : MonoBehaviour
 {
     /// <summary>
-    /// Lane position in tunnel units; one unit spans 35 degrees of the tunnel arc.
+    /// Lane position in tunnel units; one unit (MaxSizeDistance) spans MaxNoteAngle degrees of the
+    /// tunnel arc.
     /// </summary>
     protected float notePos = -0.4f;
     public float noteWidth = 0.3f;
@@ -27,14 +28,14 @@ public abstract class BasicNote : MonoBehaviour
 
         notePosNow = notePos;
         float noteRightCentre = notePosNow+noteWidth/2;
-        // The division by 1 leaves the value unchanged, so pos 0.5 maps to 17.5 degrees.
-        float noteRightAngle = 35 * (noteRightCentre / 1);
-        // 1.14 is the tunnel radius, so an edge at pos 0.55 lands at x = 1.14 * sin(19.25 deg),
+        // MaxSizeDistance is 1 and MaxNoteAngle 35, so pos 0.5 maps to 17.5 degrees.
+        float noteRightAngle = GameSceneConstants.MaxNoteAngle * (noteRightCentre / GameSceneConstants.MaxSizeDistance);
+        // The tunnel radius is 1.14, so an edge at pos 0.55 lands at x = 1.14 * sin(19.25 deg),
         // about 0.376.
-        noteBoundRightX = 1.14f * Mathf.Sin(Mathf.Deg2Rad * noteRightAngle);
+        noteBoundRightX = GameSceneConstants.TunnelRadius * Mathf.Sin(Mathf.Deg2Rad * noteRightAngle);
         float noteLeftCentre = notePosNow-noteWidth/ 2;
-        float noteLeftAngle = 35 * (noteLeftCentre / 1);
-        noteBoundLeftX = 1.14f * Mathf.Sin(Mathf.Deg2Rad * noteLeftAngle);
+        float noteLeftAngle = GameSceneConstants.MaxNoteAngle * (noteLeftCentre / GameSceneConstants.MaxSizeDistance);
+        noteBoundLeftX = GameSceneConstants.TunnelRadius * Mathf.Sin(Mathf.Deg2Rad * noteLeftAngle);
 
         pressing = false;
         fingerID = -1;
@@ -66,11 +67,11 @@ public abstract class BasicNote : MonoBehaviour
             extendWidth = 0.15f;
         }
         float noteRightCentre = notePosNow + extendWidth / 2;
-        float noteRightAngle = 35 * (noteRightCentre / 1);
-        noteBoundRightX = 1.14f * Mathf.Sin(Mathf.Deg2Rad * noteRightAngle);
+        float noteRightAngle = GameSceneConstants.MaxNoteAngle * (noteRightCentre / GameSceneConstants.MaxSizeDistance);
+        noteBoundRightX = GameSceneConstants.TunnelRadius * Mathf.Sin(Mathf.Deg2Rad * noteRightAngle);
         float noteLeftCentre = notePosNow - extendWidth / 2;
-        float noteLeftAngle = 35 * (noteLeftCentre / 1);
-        noteBoundLeftX = 1.14f * Mathf.Sin(Mathf.Deg2Rad * noteLeftAngle);
+        float noteLeftAngle = GameSceneConstants.MaxNoteAngle * (noteLeftCentre / GameSceneConstants.MaxSizeDistance);
+        noteBoundLeftX = GameSceneConstants.TunnelRadius * Mathf.Sin(Mathf.Deg2Rad * noteLeftAngle);
     }
 
 }

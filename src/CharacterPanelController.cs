@@ -41,9 +41,9 @@ public class CharacterPanelController : Singleton<CharacterPanelController> {
             characterExpCurrent.fillAmount = 0.0F;
         }
 
-        // Below level 20 the ultimate skill is locked and the active skill shown unlocked; from
-        // level 20 the reverse.
-        ultimateSkill.Locked = int.Parse(uc.level) < 20;
+        // Below the max level (20) the ultimate skill is locked and the active skill shown
+        // unlocked; from the max level the reverse.
+        ultimateSkill.Locked = int.Parse(uc.level) < GameSceneConstants.CharacterMaxLevel;
         activeSkill.Locked = !ultimateSkill.Locked;
     }
 }

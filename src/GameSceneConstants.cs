@@ -66,7 +66,7 @@ public static class GameSceneConstants {
 		get
 		{
 			// Lead time falls as speed rises: speed 5 gives 1 s, speed 0.5 gives 10 s.
-			return 5.0f / noteSpeed;
+			return SpawnDistance / noteSpeed;
 		}
 	}
 	/// <summary>

@@ -233,7 +233,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
 		
 		pauseMenu.SetActive(false);
         GameSceneConstants.isPausing = false;
-        GameSceneConstants.noteSpeed = PlayerPrefs.GetFloat("Speed", 3.0f);
+        GameSceneConstants.noteSpeed = PlayerPrefs.GetFloat("Speed", GameSceneConstants.noteSpeedDefault);
         GameSceneConstants.SoundDelay = PlayerPrefs.GetFloat("SoundDelay", 0);
 		// Pass marks per round are 4 taps, 20 holds, 4 flicks and 12 track hits. Any other
 		// TrialProgress leaves passingLine at its Inspector value.

@@ -109,7 +109,7 @@ public class GameSceneSkillUIController : MonoBehaviour {
 
 
         // Level is compared as a string, so only exactly "20" shows Max.
-        if (uc.level == 20.ToString())
+        if (uc.level == GameSceneConstants.CharacterMaxLevel.ToString())
         {
             activeSkillLevelLabel.text = "Lv. Max";
         }

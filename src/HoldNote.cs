@@ -85,9 +85,9 @@ public class HoldNote : BasicNote {
 		transparentEffect.transform.localPosition = new Vector3(0, 0.0005f, 0);
 
 		// set head point
-		var ang = 180 - 35 * (chain.bodies [0].headPos / 1f);
-		var posZ = 1.14f * Mathf.Cos (0.0174532925f * ang);
-		var posX = 1.14f * Mathf.Sin (0.0174532925f * ang);
+		var ang = 180 - GameSceneConstants.MaxNoteAngle * (chain.bodies [0].headPos / GameSceneConstants.MaxSizeDistance);
+		var posZ = GameSceneConstants.TunnelRadius * Mathf.Cos (Mathf.Deg2Rad * ang);
+		var posX = GameSceneConstants.TunnelRadius * Mathf.Sin (Mathf.Deg2Rad * ang);
 
 		holdNoteHead.SetActive (true);
 		holdNoteHead.transform.localPosition = new Vector3 (posX, posZ, -0.004f);

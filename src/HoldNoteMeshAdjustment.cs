@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Bends a strip mesh onto the tunnel circle of radius 1.14, at 35 degrees per lane unit.
+/// Bends a strip mesh onto the tunnel circle of radius TunnelRadius, at MaxNoteAngle degrees per lane
+/// unit.
 /// </summary>
 public class HoldNoteMeshAdjustment : MonoBehaviour {
 	public Vector3[] vertices;
@@ -54,9 +55,9 @@ public class HoldNoteMeshAdjustment : MonoBehaviour {
 		headPosNow = headPos;
 		tailPosNow = tailPos;
   
-		float headW = width * 35.0f;
-		float headP = Mathf.Lerp(headPosNow, tailPosNow, progress) * 35.0f;
-		float tailP = tailPosNow * 35.0f;
+		float headW = width * GameSceneConstants.MaxNoteAngle;
+		float headP = Mathf.Lerp(headPosNow, tailPosNow, progress) * GameSceneConstants.MaxNoteAngle;
+		float tailP = tailPosNow * GameSceneConstants.MaxNoteAngle;
 		float headPduce = headP + headW / 2;
 		float headMduce = headP - headW / 2;
 		float tailPduce = tailP + headW / 2;
@@ -79,8 +80,8 @@ public class HoldNoteMeshAdjustment : MonoBehaviour {
 		float xCircle;
 		float yCircle;
 		for (i = 0; i < vertices.Length; ++i) {
-			xCircle = Mathf.Sin(degrees[i] * Mathf.Deg2Rad) * 1.14f;
-			yCircle = -Mathf.Cos(degrees[i] * Mathf.Deg2Rad) * 1.14f;
+			xCircle = Mathf.Sin(degrees[i] * Mathf.Deg2Rad) * GameSceneConstants.TunnelRadius;
+			yCircle = -Mathf.Cos(degrees[i] * Mathf.Deg2Rad) * GameSceneConstants.TunnelRadius;
 
 			vertices [i].x = xCircle;
 			vertices [i].y = yCircle;

@@ -281,7 +281,7 @@ public class NoteController : Singleton<NoteController> {
 							var posX = info.position.x * 1.52f - GameSceneConstants.TunnelAddedPosNow;
 							posX = Mathf.Min(1f, posX);
 							posX = Mathf.Max(-1f, posX);
-							var angle = 180f - 35f * posX;
+							var angle = 180f - GameSceneConstants.MaxNoteAngle * posX;
 							tapGlow[i].transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -angle + 180));
 						}
 					}
@@ -434,7 +434,7 @@ public class NoteController : Singleton<NoteController> {
 		if (note.gameObject.activeSelf) {
 			// A tap note is missed 0.24 s after its sound-adjusted time, the edge of the Good
 			// window.
-			if (GameSceneConstants.TimeNow - (note.noteDefinition.time + GameSceneConstants.SoundDelay) >= 0.24f) {
+			if (GameSceneConstants.TimeNow - (note.noteDefinition.time + GameSceneConstants.SoundDelay) >= GameSceneConstants.GoodTime) {
 				//Missed
 				preNoteStateChanged(BellaRio.Greatness.Miss, note);
 				return true;
@@ -447,7 +447,7 @@ public class NoteController : Singleton<NoteController> {
 				continue;
 
 			// Hit area is widened by 0.1 on each side of the note bounds.
-			bool hit = isBetween(info.position.x, note.noteBoundLeftX-0.1f, note.noteBoundRightX+0.1f);
+			bool hit = isBetween(info.position.x, note.noteBoundLeftX-GameSceneConstants.nonHoldNoteToleranceX, note.noteBoundRightX+GameSceneConstants.nonHoldNoteToleranceX);
 			var gn = getGreatness(note);
 			if(hit && gn != BellaRio.Greatness.Miss && info.position.y <= checkPosY) {
 
@@ -471,10 +471,10 @@ public class NoteController : Singleton<NoteController> {
 			}
 		}
 
-		if (Mathf.Abs(GameSceneConstants.TimeNow - (note.noteDefinition.time + GameSceneConstants.SoundDelay)) <= 0.24f) {
+		if (Mathf.Abs(GameSceneConstants.TimeNow - (note.noteDefinition.time + GameSceneConstants.SoundDelay)) <= GameSceneConstants.GoodTime) {
 			for(int i=hitInfo.Count-1; i>=0; --i) {
 				TouchInfo info = hitInfo[i];
-				bool hit = isBetween(info.position.x, note.noteBoundLeftX-0.1f, note.noteBoundRightX+0.1f);
+				bool hit = isBetween(info.position.x, note.noteBoundLeftX-GameSceneConstants.nonHoldNoteToleranceX, note.noteBoundRightX+GameSceneConstants.nonHoldNoteToleranceX);
 				if(hit) {
 					switch (info.touchPhase) {
 						case TouchPhase.Began:
@@ -534,10 +534,10 @@ public class NoteController : Singleton<NoteController> {
 			switch (info.touchPhase) {
 				case TouchPhase.Began:
 					if(!note.pressing){
-						bool hit = isBetween(info.position.x, note.noteBoundLeftX-0.1f, note.noteBoundRightX+0.1f);
+						bool hit = isBetween(info.position.x, note.noteBoundLeftX-GameSceneConstants.holdNoteToleranceX, note.noteBoundRightX+GameSceneConstants.holdNoteToleranceX);
 
 						bool getIn =
-							(note.startTime - 0.24f + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
+							(note.startTime - GameSceneConstants.GoodTime + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
 						getIn = getIn &&
 							(note.endTime + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
 
@@ -566,13 +566,13 @@ public class NoteController : Singleton<NoteController> {
 						if (note.divisionTimes.Count > 0) {
 							//hitting
 							if(info.position.y <= checkPosY){
-								bool hit = isBetween(info.position.x, note.noteBoundLeftX-0.1f, note.noteBoundRightX+0.1f);
+								bool hit = isBetween(info.position.x, note.noteBoundLeftX-GameSceneConstants.holdNoteToleranceX, note.noteBoundRightX+GameSceneConstants.holdNoteToleranceX);
 
 								//timing
 								bool getIn =
 									(note.startTime + note.divisionTimes[0] + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
 								getIn = getIn &&
-									(note.startTime + note.divisionTimes[0] + 0.24f + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
+									(note.startTime + note.divisionTimes[0] + GameSceneConstants.GoodTime + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
 
 								if(getIn){
 									if(hit) {
@@ -598,13 +598,13 @@ public class NoteController : Singleton<NoteController> {
 						if (note.divisionTimes.Count > 0) {
 							//hitting
 							if(info.position.y <= checkPosY){
-								bool hit = isBetween(info.position.x, note.noteBoundLeftX-0.1f, note.noteBoundRightX+0.1f);
+								bool hit = isBetween(info.position.x, note.noteBoundLeftX-GameSceneConstants.holdNoteToleranceX, note.noteBoundRightX+GameSceneConstants.holdNoteToleranceX);
 
 								//timing
 								bool getIn =
-									(note.startTime + note.divisionTimes[0] - 0.12f + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
+									(note.startTime + note.divisionTimes[0] - GameSceneConstants.GreatTime + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
 								getIn = getIn &&
-									(note.startTime + note.divisionTimes[0] + 0.12f + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
+									(note.startTime + note.divisionTimes[0] + GameSceneConstants.GreatTime + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
 
 								if(getIn){
 									if(hit) {
@@ -632,7 +632,7 @@ public class NoteController : Singleton<NoteController> {
 
 		if (note.divisionTimes.Count > 0) {
 			//Auto miss
-			if (note.startTime + note.divisionTimes[0] + 0.24f + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow) {
+			if (note.startTime + note.divisionTimes[0] + GameSceneConstants.GoodTime + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow) {
 				preNoteStateChanged(BellaRio.Greatness.Miss, note);
 				note.divisionTimes.RemoveAt(0);
 				note.holdNoteHead.SetActive(false);
@@ -658,11 +658,11 @@ public class NoteController : Singleton<NoteController> {
 			timeDif = Mathf.Abs(GameSceneConstants.TimeNow - (tmpNote.startTime + tmpNote.divisionTimes[0] + GameSceneConstants.SoundDelay));
 		}
 
-		if(timeDif <= 0.06f)
+		if(timeDif <= GameSceneConstants.PerfectTime)
 			result = BellaRio.Greatness.Perfect;
-		else if(timeDif <= 0.12f)
+		else if(timeDif <= GameSceneConstants.GreatTime)
 			result = BellaRio.Greatness.Great;
-		else if(timeDif <= 0.24f)
+		else if(timeDif <= GameSceneConstants.GoodTime)
 			result = BellaRio.Greatness.Good;
 		
 		return result;
@@ -684,10 +684,10 @@ public class NoteController : Singleton<NoteController> {
 		float posPercentage = note.notePosNow; //toPosition
 		// Places the rating on an arc of radius 1.14; notePosNow 1 gives 35 degrees, about (0.65,
 		// -0.93).
-		float degree = posPercentage * 35; // Position
+		float degree = posPercentage * GameSceneConstants.MaxNoteAngle; // Position
 		float radian = degree * Mathf.Deg2Rad;
-		float newPosX = Mathf.Sin(radian) * 1.14f;
-		float newPosY = Mathf.Cos(radian) * 1.14f;
+		float newPosX = Mathf.Sin(radian) * GameSceneConstants.TunnelRadius;
+		float newPosY = Mathf.Cos(radian) * GameSceneConstants.TunnelRadius;
 		float newPosZ = 0f;
 		gos.transform.position = new Vector3 (newPosX, -newPosY, newPosZ);
 	}
@@ -754,7 +754,7 @@ public class NoteController : Singleton<NoteController> {
 
 				if (holdNote.divisionTimes.Count > 0) {
 					bool getIn = (holdNote.startTime + holdNote.divisionTimes[0] + GameSceneConstants.SoundDelay <= GameSceneConstants.TimeNow);
-					getIn = getIn && (holdNote.startTime + holdNote.divisionTimes[0] + 0.24f + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
+					getIn = getIn && (holdNote.startTime + holdNote.divisionTimes[0] + GameSceneConstants.GoodTime + GameSceneConstants.SoundDelay >= GameSceneConstants.TimeNow);
 
 					if(getIn){
 						preNoteStateChanged(BellaRio.Greatness.Perfect, holdNote);

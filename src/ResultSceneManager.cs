@@ -152,14 +152,14 @@ public class ResultSceneManager : Singleton<ResultSceneManager>
         UpdatePlayerPref();
         // At level 20 the buttons are shown at once, because the Next button then skips the
         // experience popup.
-        buttonPanel.SetActive(expGainPopup.currentLvl == 20);
+        buttonPanel.SetActive(expGainPopup.currentLvl == GameSceneConstants.CharacterMaxLevel);
     }
 
 	public void btnNextButtonClicked()
 	{
         // The first press opens the experience popup below level 20, a second press closes it, and
         // any later press leaves the scene.
-        if (state == ResultSceneState.ShowingResultDetails && expGainPopup.currentLvl < 20)
+        if (state == ResultSceneState.ShowingResultDetails && expGainPopup.currentLvl < GameSceneConstants.CharacterMaxLevel)
         {
             expGainPopup.gameObject.SetActive (true);
             state = ResultSceneState.ShowingExpDetails;
@@ -268,7 +268,7 @@ public class ResultSceneManager : Singleton<ResultSceneManager>
 	{
 		// The score is scaled against a fixed 1,000,000, not against maxScore. For example 820,000
 		// gives 82%, grade A. A score of 1,000,000 or more gives S+.
-		float scorePercent = (GlobalDataContainer.I.score / 1000000f) * 100;
+		float scorePercent = (GlobalDataContainer.I.score / (float)GameSceneConstants.FullComboScore) * 100;
 
 		gradeIndex = 0;
 		string[] index = {"D", "C", "B", "A", "S", "S+"};

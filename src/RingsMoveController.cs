@@ -25,11 +25,11 @@ public class RingsMoveController : MonoBehaviour {
     void initRings()
     {
         DistanceBetweenRingsNow = GameSceneConstants.DistanceBetweenRings;
-        // Always builds ten rings. Calling it again adds ten more entries to the pool, and only
-        // the first ten are reused.
-        for(int i = 0;i<10;i++)
+        // Always builds NumberOfRings (ten) rings. Calling it again adds ten more entries to the
+        // pool, and only the first ten are reused.
+        for(int i = 0;i<GameSceneConstants.NumberOfRings;i++)
         {
-            if (ringPool.Count < 10)
+            if (ringPool.Count < GameSceneConstants.NumberOfRings)
             {
                 _g = Instantiate<GameObject>(ringPrefab);
             }

@@ -280,7 +280,7 @@ public class SelectCharacterSceneController : MonoBehaviour
 			currentState = aniState.NewPlayer;
 
 			GameManager.I.GetComponent<TutorialProgressManager>().initFile();
-			GameSceneConstants.noteSpeed = PlayerPrefs.GetFloat("Speed", 3f);
+			GameSceneConstants.noteSpeed = PlayerPrefs.GetFloat("Speed", GameSceneConstants.noteSpeedDefault);
 			GameSceneConstants.SoundDelay = PlayerPrefs.GetFloat("SoundDelay", 0f);
 			GameSceneManager.isCalibration = true;
 

@@ -82,9 +82,9 @@ public class TapNote : BasicNote
     {
         // The angle is measured from 180 so pos 0 sits at the bottom of the tunnel, where cos(180)
         // = -1 gives y = -1.14.
-        noteAngle = 180 - 35 * (notePos / 1);
-        float noteMidPointY = 1.14f * Mathf.Cos(Mathf.Deg2Rad * noteAngle);
-        noteMidPointX = 1.14f * Mathf.Sin(Mathf.Deg2Rad * noteAngle);
+        noteAngle = 180 - GameSceneConstants.MaxNoteAngle * (notePos / GameSceneConstants.MaxSizeDistance);
+        float noteMidPointY = GameSceneConstants.TunnelRadius * Mathf.Cos(Mathf.Deg2Rad * noteAngle);
+        noteMidPointX = GameSceneConstants.TunnelRadius * Mathf.Sin(Mathf.Deg2Rad * noteAngle);
         // Pulled slightly toward the camera on z, which keeps the plane from z-fighting with the
         // tunnel surface.
         plain.transform.localPosition = new Vector3(noteMidPointX, noteMidPointY, -0.004f);

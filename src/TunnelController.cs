@@ -27,7 +27,7 @@ public class TunnelController : MonoBehaviour {
         timeNow = 0;
         // Magnitude is in lane units, at 35 degrees per unit, so a magnitude of 0.5 gives a 17.5
         // degree swing.
-        moveAngle = theEffect.magnitude * 35;
+        moveAngle = theEffect.magnitude * GameSceneConstants.MaxNoteAngle;
     }
 
     void resetRing()
@@ -83,7 +83,7 @@ public class TunnelController : MonoBehaviour {
                 rotationNow));
             // Converts degrees back into lane units for BasicNote.notePosNow. For example, 17.5
             // degrees gives 0.5.
-            GameSceneConstants.TunnelAddedPosNow = rotationNow / Mathf.Abs(35);
+            GameSceneConstants.TunnelAddedPosNow = rotationNow / Mathf.Abs(GameSceneConstants.MaxNoteAngle);
         }
 	}
 

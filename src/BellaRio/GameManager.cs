@@ -482,7 +482,7 @@ namespace BellaRio
                         tapNoteNumber++;
                         // The combo is incremented before the multiplier is looked up, so the
                         // first note is scored at combo 1 (multiplier 1.02), not at combo 0.
-                        score += 1000 * GetComboMultiplier(combo);
+                        score += GameSceneConstants.PerfectScore * GetComboMultiplier(combo);
                         break;
 
                     case "Hold":
@@ -495,7 +495,7 @@ namespace BellaRio
                         {
                             combo++;
                             maxFragmentNumber++;
-                            score += 1000 * GetComboMultiplier(combo);
+                            score += GameSceneConstants.PerfectScore * GetComboMultiplier(combo);
                         }
                         break;
                 }
