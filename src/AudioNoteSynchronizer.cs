@@ -177,7 +177,7 @@ public class AudioNoteSynchronizer : Singleton<AudioNoteSynchronizer>
 			}
 
             // Ring spacing grows with tempo and speed; e.g. 120 bpm at speed 3 gives 2 * 3 = 6.
-            GameSceneConstants.DistanceBetweenRings = ((float)wholeModel.bpm / 60f) * GameSceneConstants.noteSpeed;
+            GameSceneConstants.DistanceBetweenRings = (wholeModel.bpm / 60f) * GameSceneConstants.noteSpeed;
 
             // Notes are expected in ascending time order: the loop stops at the first note not yet
             // due and resumes there next frame.

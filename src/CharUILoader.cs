@@ -42,7 +42,7 @@ public class CharUILoader : MonoBehaviour {
 		Debug.Log ("uc.expLevelUp: " + uc.expLevelUp + ", uc.exp: " + uc.exp);
 		// A null or "0" level-up threshold shows an empty bar instead of dividing by zero.
 		if(uc.expLevelUp != null && uc.expLevelUp != "0")
-			characterExpCurrent.fillAmount = ((float)float.Parse(uc.exp)) / ((float)float.Parse(uc.expLevelUp));
+			characterExpCurrent.fillAmount = float.Parse(uc.exp) / float.Parse(uc.expLevelUp);
 		else
 			characterExpCurrent.fillAmount = 0;
 

@@ -26,8 +26,7 @@ public class CubeWaveController : MonoBehaviour
         randVal = new float[cubes.Length];
         for (int i = 0; i < cubes.Length; i++)
         {
-            float tempVal = (float)Random.Range(1f, maxValue) / maxValue;
-            randVal[i] = tempVal;
+            randVal[i] = Random.Range(1f, maxValue) / maxValue;
         }
     }
 

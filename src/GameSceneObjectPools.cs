@@ -111,7 +111,7 @@ public class GameSceneObjectPools : Singleton<GameSceneObjectPools>
 		}
 		for(int i=0;i<maxFragNumber;i++)
 		{
-			tempGameObject = Instantiate (fragmentPrefab) as GameObject;
+			tempGameObject = Instantiate (fragmentPrefab);
 			// Fragments share the hold note container.
 			tempGameObject.transform.parent = NoteController.I.holdNoteContainer.transform;
 			tempGameObject.SetActive (false);
@@ -124,7 +124,7 @@ public class GameSceneObjectPools : Singleton<GameSceneObjectPools>
 		}
 		for(int i=0;i<tapNoteNumber;i++)
 		{
-			tempGameObject = Instantiate (tapNotePrefab) as GameObject;
+			tempGameObject = Instantiate (tapNotePrefab);
 			tempGameObject.name = "TapNote (unused)";
 			tempGameObject.transform.parent = NoteController.I.tapNoteContainer.transform;
 			tempGameObject.SetActive (false);
@@ -140,7 +140,7 @@ public class GameSceneObjectPools : Singleton<GameSceneObjectPools>
 
 		for(int i=0;i<holdNoteNumber;i++)
 		{
-			tempGameObject = Instantiate (holdNotePrefab) as GameObject;
+			tempGameObject = Instantiate (holdNotePrefab);
 			tempGameObject.name = "HoldNote (unused)";
 			tempGameObject.transform.parent = NoteController.I.holdNoteContainer.transform;
 			tempGameObject.SetActive (false);
@@ -149,7 +149,7 @@ public class GameSceneObjectPools : Singleton<GameSceneObjectPools>
 
         for (int i = 0; i < GameSceneConstants.maxGreatnessNumber; i++)
         {
-            tempGameObject = Instantiate(greatnessPrefab) as GameObject;
+            tempGameObject = Instantiate(greatnessPrefab);
             tempGameObject.name = "Greatness (unused)";
             tempGameObject.transform.parent = NoteController.I.greatnessContainer.transform;
             tempGameObject.SetActive(false);

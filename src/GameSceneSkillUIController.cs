@@ -147,7 +147,7 @@ public class GameSceneSkillUIController : MonoBehaviour {
 
         // A new effect object is made on each trigger and placed under the passive icon at unit
         // scale and zero offset.
-        GameObject _passiveSkillEffect = (GameObject)Instantiate(passiveSkillEffectPrefab);
+        GameObject _passiveSkillEffect = Instantiate(passiveSkillEffectPrefab);
         passiveSkillEffect.PlayAnimation();
         _passiveSkillEffect.name = "PassiveSkillEffect";
 

@@ -45,7 +45,7 @@ public class HoldNote : BasicNote {
 
 		nextProcessDivisionIndex = 0;
   
-		var zAcc = Convert.ToSingle (0.0);
+		var zAcc = 0f;
 		var i = 1;
 		for (; i < nZcnt; ++i) {
 			// Each waypoint dt is used as an offset from the note start rather than added up, so

@@ -49,8 +49,7 @@ public class HoldNoteChain : MonoBehaviour {
 
 	public void disableChain () {
 		foreach (var fragment in bodies) {
-			var fr = fragment;
-			GameSceneObjectPools.returnObject (fr);
+			GameSceneObjectPools.returnObject (fragment);
 		}
 		// Clearing the list keeps the next init from stacking fragments on top of those already
 		// returned.

@@ -68,7 +68,7 @@ public class HoldNoteMeshAdjustment : MonoBehaviour {
 		for (i = 0; i < vertices.Length; ++i) {
 			// Vertices come in pairs across the width; pair 0 takes the + edge and the last pair
 			// the - edge.
-			percentualJongio = ((float)(i / 2)) * (1.0f / (vertices.Length / 2 - 1));
+			percentualJongio = (i / 2) * (1.0f / (vertices.Length / 2 - 1));
 
 			if (isHead[i]) {
 				degrees[i] = Mathf.Lerp(headPduce, headMduce, percentualJongio);

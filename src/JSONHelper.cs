@@ -92,8 +92,6 @@ public class JSONHelper
 	static public JSONObject fromString(JSONObject node)
 	{
         // Turns \" back into " so a JSON document stored as a string value can be parsed.
-        var o1 = s(node).Replace(@"\""", @"""");
-
-		return new JSONObject(o1);
+		return new JSONObject(s(node).Replace(@"\""", @""""));
 	}
 }

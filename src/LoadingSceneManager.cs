@@ -119,8 +119,8 @@ public class LoadingSceneManager : Singleton<LoadingSceneManager> {
 
         for(int i = 0; i < 3; i++)
         {
-            // Extra tracks use the resource name with suffix 'a', 'b', 'c' (97 is 'a').
-            char p = (char)(97 + i);
+            // Extra tracks use the resource name with suffix 'a', 'b', 'c'.
+            char p = (char)('a' + i);
             yield return StartCoroutine(AssetLoader.I.LoadBundle(AssetLoader.AssetType.AudioClip, song.assetbundle_file, song.resource_name + p));
             // A load that returns the same clip as the main track counts as no track and leaves
             // that slot null.

@@ -59,7 +59,7 @@ public class RankingUIController : Singleton<RankingUIController> {
         }
 
         for (int i = 0; i < ranks.Count; i++) {
-            GameObject go = Instantiate(listPrefab) as GameObject;
+            GameObject go = Instantiate(listPrefab);
             go.transform.parent = listContents.transform;
             go.transform.localScale = Vector3.one;
             RankingListItem rli = go.GetComponent<RankingListItem>();

@@ -42,7 +42,7 @@ public class RingsMoveController : MonoBehaviour {
             _g.transform.localPosition = new Vector3(
                 0f,
                 0f,
-                (float)i * GameSceneConstants.DistanceBetweenRings + GameSceneConstants.DistanceBetweenRings);
+                i * GameSceneConstants.DistanceBetweenRings + GameSceneConstants.DistanceBetweenRings);
             ringPool.Add(_g);
         }
     }

@@ -27,7 +27,7 @@ public class ShopListItem : MonoBehaviour {
             Destroy(item.gameObject);
         }
         // Instantiated with worldPositionStays false so it takes the holder's layout.
-        character = Instantiate(characterListItemPrefab, charHolder, false) as GameObject;
+        character = Instantiate(characterListItemPrefab, charHolder, false);
 
         foreach (Image item in character.GetComponentsInChildren<Image>()) {
             if (item.name == "ProfileImage") {

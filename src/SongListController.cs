@@ -164,22 +164,21 @@ public class SongListController : Singleton<SongListController> {
 		if (lastIndex >= 0) {
 			theSongList[lastIndex].setSelected(false);
 		}
-		var songIdx = idx;
         lastIndex = idx;
 
-		GlobalDataContainer.I.SelectedSongId = theSongList[songIdx].songID;
-        GlobalDataContainer.I.SelectedSongName = theSongList[songIdx].songName;
-        GlobalDataContainer.I.SelectedSongIndex = songIdx;
-		GlobalDataContainer.I.SelectedSongNeedToWatchAd = theSongList[songIdx].needToWatchAdFirst;
-		iTunesID = theSongList[songIdx].itunes_id;
-        SongSelectionSceneManager.I.SetSongInfo(theSongList[songIdx]);
+		GlobalDataContainer.I.SelectedSongId = theSongList[idx].songID;
+        GlobalDataContainer.I.SelectedSongName = theSongList[idx].songName;
+        GlobalDataContainer.I.SelectedSongIndex = idx;
+		GlobalDataContainer.I.SelectedSongNeedToWatchAd = theSongList[idx].needToWatchAdFirst;
+		iTunesID = theSongList[idx].itunes_id;
+        SongSelectionSceneManager.I.SetSongInfo(theSongList[idx]);
 		
         // The preview asset is named after the song's resource plus "_preview". If bundle or
         // resource is empty, no preview is loaded.
-        loadPreviewClip(theSongList[songIdx].bundle, theSongList[songIdx].resource + "_preview", songIdx);
+        loadPreviewClip(theSongList[idx].bundle, theSongList[idx].resource + "_preview", idx);
 
 		if (idx < theSongList.Count) {
-			theSongList[songIdx].setSelected(true);
+			theSongList[idx].setSelected(true);
 		}
 	}
 
