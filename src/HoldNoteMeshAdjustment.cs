@@ -58,22 +58,22 @@ public class HoldNoteMeshAdjustment : MonoBehaviour {
 		float headW = width * GameSceneConstants.MaxNoteAngle;
 		float headP = Mathf.Lerp(headPosNow, tailPosNow, progress) * GameSceneConstants.MaxNoteAngle;
 		float tailP = tailPosNow * GameSceneConstants.MaxNoteAngle;
-		float headPduce = headP + headW / 2;
-		float headMduce = headP - headW / 2;
-		float tailPduce = tailP + headW / 2;
-		float tailMduce = tailP - headW / 2;
+		float headRight = headP + headW / 2;
+		float headLeft = headP - headW / 2;
+		float tailRight = tailP + headW / 2;
+		float tailLeft = tailP - headW / 2;
   
 		int i;
-		float percentualJongio;
+		float widthFraction;
 		for (i = 0; i < vertices.Length; ++i) {
 			// Vertices come in pairs across the width; pair 0 takes the + edge and the last pair
 			// the - edge.
-			percentualJongio = (i / 2) * (1.0f / (vertices.Length / 2 - 1));
+			widthFraction = (i / 2) * (1.0f / (vertices.Length / 2 - 1));
 
 			if (isHead[i]) {
-				degrees[i] = Mathf.Lerp(headPduce, headMduce, percentualJongio);
+				degrees[i] = Mathf.Lerp(headRight, headLeft, widthFraction);
 			} else {
-				degrees[i] = Mathf.Lerp(tailPduce, tailMduce, percentualJongio);
+				degrees[i] = Mathf.Lerp(tailRight, tailLeft, widthFraction);
 			}
 		}
   

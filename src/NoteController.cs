@@ -14,10 +14,10 @@ public class NoteController : Singleton<NoteController> {
 	/// Raised without a null check when a swing effect is due, so at least one ringMovingUp
 	/// subscriber must exist once charts with effects play.
 	/// </summary>
-	static RingShouldRotate mc;
+	static RingShouldRotate _ringMovingUp;
 	public static event RingShouldRotate ringMovingUp{
-		add {mc += value;}
-		remove {mc -= value;}
+		add {_ringMovingUp += value;}
+		remove {_ringMovingUp -= value;}
 	}
 
 	public GameObject tapNoteContainer;
@@ -43,11 +43,11 @@ public class NoteController : Singleton<NoteController> {
 	private int[] _tapFingerID = new int[2] {-1, -1};
 
 	public static event System.Action<BellaRio.Greatness, BasicNote> noteStateChanged{
-		add{md+=value;}
-		remove{md-=value;}
+		add{_noteStateChanged+=value;}
+		remove{_noteStateChanged-=value;}
 	}
 
-	static System.Action<BellaRio.Greatness, BasicNote> md;
+	static System.Action<BellaRio.Greatness, BasicNote> _noteStateChanged;
 
 	/// <summary>
 	/// Touches count only when their y is at or below this value, i.e. in the lower hit band of the
@@ -234,7 +234,7 @@ public class NoteController : Singleton<NoteController> {
 					effects.TryGetValue(effectTimes[0], out se);
 						
 					if (se != null) {
-						mc(se);
+						_ringMovingUp(se);
 					}
 					else {
 						Debug.Log("noteController SwingEffect == null!!!");
@@ -393,8 +393,8 @@ public class NoteController : Singleton<NoteController> {
 			}
 		}
 
-        if (md != null) {
-			md(greatness, note);
+        if (_noteStateChanged != null) {
+			_noteStateChanged(greatness, note);
 		}
 
         // scored by trial 4

@@ -12,7 +12,7 @@ public class RingsMoveController : MonoBehaviour {
     float DistanceBetweenRingsNow;
     Material tunnelOuterMaterial;
     float textureOffsetNow;
-    GameObject _g;
+    GameObject ring;
 
     void Start () {
         textureOffsetNow = 0;
@@ -31,19 +31,19 @@ public class RingsMoveController : MonoBehaviour {
         {
             if (ringPool.Count < GameSceneConstants.NumberOfRings)
             {
-                _g = Instantiate<GameObject>(ringPrefab);
+                ring = Instantiate<GameObject>(ringPrefab);
             }
             else
             {
-                _g = ringPool[i];
+                ring = ringPool[i];
             }
-            _g.transform.parent = ringContainer.transform;
-            _g.transform.localScale = new Vector3(1f,1f,1f);
-            _g.transform.localPosition = new Vector3(
+            ring.transform.parent = ringContainer.transform;
+            ring.transform.localScale = new Vector3(1f,1f,1f);
+            ring.transform.localPosition = new Vector3(
                 0f,
                 0f,
                 i * GameSceneConstants.DistanceBetweenRings + GameSceneConstants.DistanceBetweenRings);
-            ringPool.Add(_g);
+            ringPool.Add(ring);
         }
     }
 

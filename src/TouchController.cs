@@ -10,7 +10,7 @@ public class TouchInfo {
 public class TouchController {
 
     /// <summary>
-    /// Not read in the shown code.
+    /// Never read.
     /// </summary>
     static bool mouseDown = false;
 

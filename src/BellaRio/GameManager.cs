@@ -186,11 +186,11 @@ namespace BellaRio
             // silently, with no event raised.
             if (!apiLoading)
             {
-                StartCoroutine(apppSignUpCoroutine(userName, selectedCharater));
+                StartCoroutine(appSignUpCoroutine(userName, selectedCharater));
             }
         }
 
-        private IEnumerator apppSignUpCoroutine(string userName, int selectedCharater)
+        private IEnumerator appSignUpCoroutine(string userName, int selectedCharater)
         {
 
             // Set here and cleared at the end of the coroutine, so a coroutine stopped early, for
