@@ -227,7 +227,7 @@ public class GameSceneManager : Singleton<GameSceneManager>
         // 1080x2340 screen gives 1280x2773. Every exit path restores the native size before
         // loading the next scene.
         nativeWidth = Screen.width; nativeHeight = Screen.height;
-        float aspectRatio = (float)Screen.height / (float)Screen.width;
+        float aspectRatio = (float)Screen.height / Screen.width;
 		Screen.SetResolution (1280, (int)(1280f * aspectRatio), true);
 		Application.targetFrameRate = 60;
 		

@@ -337,7 +337,7 @@ public class SongSelectionSceneManager : Singleton<SongSelectionSceneManager> {
 		shopListItems.Clear();
 		selectedPackage = null;
 		for (int i = 0; i < packageModel.packages.Count; i++) {
-			GameObject go = Instantiate(shopListItemPrefab, shopListContent, false) as GameObject;
+			GameObject go = Instantiate(shopListItemPrefab, shopListContent, false);
 			ShopListItem item = go.GetComponent<ShopListItem>();
 			item.Init(packageModel.packages[i]);
 			// A per-iteration copy, so each button selects its own package.
